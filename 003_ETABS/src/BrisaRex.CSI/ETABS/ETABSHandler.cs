@@ -1862,7 +1862,7 @@ namespace BrisaRex.ETABS
                         break;
                     case "Global-X Proj":
                     case "Global-X":
-                        dir = "0,0,1";
+                        dir = "1,0,0";
                         CoordinadSystem = "Global";
                         break;
                     case "Global-Y Proj":

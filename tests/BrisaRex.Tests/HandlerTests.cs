@@ -1,0 +1,183 @@
+using System.IO.Compression;
+using BrisaRex.CSI;
+using BrisaRex.ETABS;
+using BrisaRex.SAP2000;
+using CSiAPIv1;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace BrisaRex.Tests;
+
+public class HandlerTests
+{
+    /// <summary>
+    /// Copies the test model into a folder of its own, with a stand-in program file beside it.
+    /// </summary>
+    internal static string CopyModel(string extension = ".edb", Action<JObject> change = null)
+    {
+        var folder = Directory.CreateTempSubdirectory("brisarex").FullName;
+        var model = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Models", "TwoStorey.edb")));
+        change?.Invoke(model);
+        var path = Path.Combine(folder, "TwoStorey" + extension);
+        File.WriteAllText(path, model.ToString());
+        File.WriteAllText(Path.Combine(folder, "Program.exe"), "");
+        return path;
+    }
+
+    internal static string ProgramBeside(string model) => Path.Combine(Path.GetDirectoryName(model), "Program.exe");
+
+    internal static (ViewerAppData App, ETABSModel Model) ReadExchange(string file)
+    {
+        using var zip = ZipFile.OpenRead(file);
+        using var reader = new StreamReader(zip.GetEntry("model").Open());
+        var app = JsonConvert.DeserializeObject<ViewerAppData>(reader.ReadToEnd());
+        return (app, JsonConvert.DeserializeObject<ETABSModel>(app.Data));
+    }
+
+    private static string Export(ETABSHandler handler, string model, string[] cases, string[] combos)
+    {
+        Assert.Equal("step1_complete", handler.ExportStep1(model));
+        handler.Options.SelectedFrameResultLoadCases = cases.ToList();
+        handler.Options.SelectedFrameResultLoadCombinations = combos.ToList();
+        return handler.ExportStep2();
+    }
+
+    [Fact]
+    public void Export_writes_what_the_model_holds_into_the_ejson_file()
+    {
+        var model = CopyModel();
+        var handler = new ETABSHandler(ProgramBeside(model));
+
+        var file = Export(handler, model, new[] { "Dead", "Live" }, new[] { "ULS" });
+
+        Assert.Equal(new[] { "Dead", "Live" }, handler.AvailableLoadCases);
+        Assert.Equal(new[] { "ULS" }, handler.AvailableLoadCombinations);
+        Assert.Equal(Path.ChangeExtension(model, "ejson"), file);
+        Assert.Equal("", handler.ExportErrors);
+        var (app, m) = ReadExchange(file);
+        Assert.Equal("ETABS", app.AppName);
+        Assert.Equal(new[] { "Base:0", "Story2:6500", "Story1:3500" }, m.Stories.Select(s => $"{s.Name}:{s.StoreyElevation}"));
+        Assert.Equal(new[] { "A", "B" }, m.GridSystems.Single().XGridLines.Select(g => g.Name));
+        Assert.Equal(10, m.Nodes.Count);
+        Assert.Equal(4, m.PointSupports.Count);
+        var beam = m.Frames.Single(f => f.Name == "B1");
+        Assert.Equal(("Beam", "3", "4", "BM300x600", "TopMiddle"), (beam.Type, beam.Node1, beam.Node2, beam.CrossSection, beam.CardinalPoint));
+        Assert.Equal("1,0,0", beam.LocalAxisX);
+        var column = m.Frames.Single(f => f.Name == "C1");
+        Assert.Equal(("Column", "1,0,0", "0,1,0"), (column.Type, column.LocalAxisY, column.LocalAxisZ));
+        Assert.Equal(new[] { "C1", "C2", "C3", "C4" }, m.FrameModifiers.Select(f => f.Name));
+        var slab = m.Slabs.Single();
+        Assert.Equal(("F1-Opening", 200f, -100f, "Top"), (slab.Name, slab.Thickness, slab.ZOffset, slab.SystemPlane));
+        Assert.Equal(new[] { "3", "4", "8", "7" }, slab.Nodes);
+        Assert.Equal(("W1-P1", "P1"), (m.Walls.Single().Name, m.Walls.Single().Pier));
+        Assert.Equal(new[] { "B1:10:0,0,-1:", "B2:5;5:1,0,0:1500;4500" }, m.FrameLoads.Select(l => $"{l.Member}:{l.LoadValue}:{l.LoadVector}:{l.Distance}"));
+        Assert.Equal("B1:20000:3000", m.NodalLoads.Select(l => $"{l.Member}:{l.LoadValue}:{l.Distance}").Single());
+        // A shell load in Global-X points along X, like the frame and joint loads.
+        Assert.Equal(new[] { "F1:0,0,-1", "W1:1,0,0" }, m.ShellLoads.Select(l => $"{l.Member}:{l.LoadVector}"));
+        Assert.Equal(new[] { "C30/37:30:33000", "B500:0:200000" }, m.Materials.Select(x => $"{x.Name}:{x.Grade}:{x.EModulus}"));
+        Assert.Equal(new[] { "COL400:400;400", "BM300x600:600;300" }, m.CrossSections.Select(c => $"{c.Name}:{c.Parameters}"));
+        Assert.Equal(new[] { "Dead", "Live" }, m.LoadCases.Select(c => c.ActionType == "Permanent" ? c.Name : c.LoadGroupName));
+        Assert.Equal(("Linear Additive", "Dead;Live", "1.4;1.6"), (m.LoadCombinations.Single().CombinationType, m.LoadCombinations.Single().LoadCase, m.LoadCombinations.Single().LoadFactor));
+        Assert.Equal(2, m.CenterOfMassRigidity.Count);
+        Assert.Equal(7500f, m.AllStoryStiffness.Single().StiffX);
+        // Frame results exist only once the unfinished cases have been analysed.
+        Assert.Equal(new[] { "Dead", "Dead", "Live", "ULS" }, m.BeamResults.Single().Values.Select(v => v.LoadCase));
+        Assert.Equal("3000", m.BeamResults.Single().Values[1].Station);
+        Assert.Equal("-250000", m.ColumnResults.Single().Values[0].P);
+        Assert.Equal(new[] { 620.0, 0.0 }, m.BeamReinforcements.Single(b => b.Name == "B1").Reinforcements.Values.Select(r => r.Ast));
+        Assert.Equal(2100.0, m.ColumnReinforcements.Single().Reinforcements[0].As);
+        Assert.Equal(new[] { 0.25, 0.4 }, m.WallReinforcements.Single().Reinforcements.Values.Select(r => r.As).Select(a => Math.Round(a, 2)));
+        Assert.False(File.Exists(Path.ChangeExtension(model, "txt")));
+    }
+
+    [Fact]
+    public void Frame_results_hold_only_the_chosen_cases_and_combinations()
+    {
+        var model = CopyModel();
+
+        var (_, m) = ReadExchange(Export(new ETABSHandler(ProgramBeside(model)), model, new[] { "Live" }, new[] { "ULS" }));
+        var (_, none) = ReadExchange(Export(new ETABSHandler(ProgramBeside(model)), model, Array.Empty<string>(), Array.Empty<string>()));
+
+        Assert.Equal(new[] { "Live", "ULS" }, m.BeamResults.SelectMany(r => r.Values).Select(v => v.LoadCase));
+        Assert.Equal(new[] { "Live", "ULS" }, m.ColumnResults.SelectMany(r => r.Values).Select(v => v.LoadCase));
+        Assert.Empty(none.BeamResults);
+        Assert.Empty(none.ColumnResults);
+    }
+
+    [Fact]
+    public void Export_options_leave_out_what_is_not_chosen()
+    {
+        var model = CopyModel();
+        var handler = new ETABSHandler(ProgramBeside(model));
+        handler.Options.ExportBeams = false;
+        handler.Options.ExportSlabs = false;
+        handler.Options.ExportFrameResultColumns = false;
+        handler.Options.ExportDesignBeams = false;
+
+        var (_, m) = ReadExchange(Export(handler, model, new[] { "Dead" }, Array.Empty<string>()));
+
+        Assert.Equal(new[] { "C1", "C2", "C3", "C4" }, m.Frames.Select(f => f.Name));
+        Assert.Empty(m.Slabs);
+        Assert.Single(m.Walls);
+        Assert.Empty(m.ColumnResults);
+        Assert.Single(m.BeamResults);
+        Assert.Empty(m.BeamReinforcements);
+        Assert.Single(m.ColumnReinforcements);
+    }
+
+    [Fact]
+    public void A_failing_step_is_reported_and_the_file_still_written()
+    {
+        var model = CopyModel(change: m => m.Remove("Story Stiffness"));
+        var handler = new ETABSHandler(ProgramBeside(model));
+
+        var (_, m) = ReadExchange(Export(handler, model, new[] { "Dead" }, Array.Empty<string>()));
+
+        Assert.Contains("1. ERROR", handler.ExportErrors);
+        Assert.Equal(handler.ExportErrors, File.ReadAllText(Path.ChangeExtension(model, "txt")));
+        Assert.Empty(m.AllStoryStiffness);
+        Assert.Equal(6, m.Frames.Count);
+        Assert.Equal(2, m.CrossSections.Count);
+    }
+
+    [Fact]
+    public void A_program_that_cannot_start_ends_step_1_with_nothing_loaded()
+    {
+        var model = CopyModel();
+        var handler = new ETABSHandler(Path.Combine(Path.GetDirectoryName(model), "Missing.exe"));
+
+        Assert.Equal("", handler.ExportStep1(model));
+        Assert.Empty(handler.AvailableLoadCases);
+    }
+
+    [Fact]
+    public void Export_from_a_running_instance_opens_no_file()
+    {
+        var model = CopyModel();
+        var api = new Helper().CreateObject(ProgramBeside(model));
+        api.ApplicationStart();
+        api.SapModel.File.OpenFile(model);
+        var handler = new ETABSHandler("not started") { ConnectExistingInstance = true };
+        handler.InitFromExistingInstance(api.SapModel);
+        File.WriteAllText(model, "not a model any more");
+
+        var (_, m) = ReadExchange(Export(handler, model, new[] { "Dead" }, Array.Empty<string>()));
+
+        Assert.Equal(6, m.Frames.Count);
+        Assert.Equal("Dead", m.BeamResults.Single().LoadCase);
+    }
+
+    [Fact]
+    public void SAP2000_export_writes_an_s2json_file_named_for_SAP2000()
+    {
+        var model = CopyModel(".sdb");
+
+        var file = Export(new SAP2000Handler(ProgramBeside(model)), model, new[] { "Dead" }, Array.Empty<string>());
+
+        Assert.Equal(Path.ChangeExtension(model, "s2json"), file);
+        var (app, m) = ReadExchange(file);
+        Assert.Equal("SAP2000", app.AppName);
+        Assert.Equal(6, m.Frames.Count);
+    }
+}
