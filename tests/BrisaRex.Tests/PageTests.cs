@@ -50,9 +50,9 @@ public abstract class PageTests : BunitContext
     /// <summary>
     /// Picks a file through the page's Browse button number <paramref name="browse"/>, as the file dialog answers.
     /// </summary>
-    protected static void Browse<T>(IRenderedComponent<T> page, int browse, string file, string shownIn) where T : IComponent
+    protected void Browse<T>(IRenderedComponent<T> page, int browse, string file, string shownIn) where T : IComponent
     {
-        File.WriteAllText(Path.Combine(Environment.GetEnvironmentVariable("ProgramFiles"), "zenity.pick"), file);
+        File.WriteAllText(Path.Combine(Desktop, "zenity.pick"), file);
         page.FindAll("button.btn-browse")[browse].Click();
         page.WaitForAssertion(() => Assert.Equal(file, shownIn == "input" ? page.Find("input.field-input").GetAttribute("value") : page.Find(shownIn).TextContent), Wait);
     }
