@@ -2,6 +2,7 @@ using Bunit;
 using BrisaRex.ETABS.MAUI.Services;
 using BrisaRex.SAP2000.MAUI.Services;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 using EtabsHome = BrisaRex.ETABS.MAUI.Components.Pages.Home;
@@ -50,25 +51,25 @@ public abstract class PageTests : BunitContext
     /// <summary>
     /// Picks a file through the page's Browse button number <paramref name="browse"/>, as the file dialog answers.
     /// </summary>
-    protected void Browse<T>(IRenderedComponent<T> page, int browse, string file, string shownIn) where T : IComponent
+    protected async Task Browse<T>(IRenderedComponent<T> page, int browse, string file, string shownIn) where T : IComponent
     {
         File.WriteAllText(Path.Combine(Desktop, "zenity.pick"), file);
-        page.FindAll("button.btn-browse")[browse].Click();
+        await page.FindAll("button.btn-browse")[browse].ClickAsync(new MouseEventArgs());
         page.WaitForAssertion(() => Assert.Equal(file, shownIn == "input" ? page.Find("input.field-input").GetAttribute("value") : page.Find(shownIn).TextContent), Wait);
     }
 
-    protected static void Press<T>(IRenderedComponent<T> page, string button, string until = null) where T : IComponent
+    protected static async Task Press<T>(IRenderedComponent<T> page, string button, string until = null) where T : IComponent
     {
-        page.FindAll("button").Single(b => b.TextContent.Trim() == button).Click();
+        await page.FindAll("button").Single(b => b.TextContent.Trim() == button).ClickAsync(new MouseEventArgs());
         if (until != null)
         {
             page.WaitForAssertion(() => Assert.Contains(until, page.Markup), Wait);
         }
     }
 
-    protected static void Untick<T>(IRenderedComponent<T> page, string option) where T : IComponent
+    protected static async Task Untick<T>(IRenderedComponent<T> page, string option) where T : IComponent
     {
-        page.FindAll("label").Single(l => l.TextContent.Trim() == option).QuerySelector("input").Change(false);
+        await page.FindAll("label").Single(l => l.TextContent.Trim() == option).QuerySelector("input").ChangeAsync(new ChangeEventArgs { Value = false });
     }
 }
 
@@ -79,11 +80,11 @@ public class EtabsPageTests : PageTests
         Services.AddSingleton<EtabsConfigService>();
     }
 
-    private IRenderedComponent<EtabsHome> OpenWith(string model)
+    private async Task<IRenderedComponent<EtabsHome>> OpenWith(string model)
     {
         Install("ETABS 22", "ETABS.exe");
         var page = Render<EtabsHome>();
-        Browse(page, 0, model, "input");
+        await Browse(page, 0, model, "input");
         return page;
     }
 
@@ -105,52 +106,52 @@ public class EtabsPageTests : PageTests
     }
 
     [Fact]
-    public void Browse_picks_the_model_and_the_executable()
+    public async Task Browse_picks_the_model_and_the_executable()
     {
         var page = Render<EtabsHome>();
         var model = HandlerTests.CopyModel();
 
-        Browse(page, 0, model, "input");
-        Browse(page, 1, HandlerTests.ProgramBeside(model), "span.field-hint");
+        await Browse(page, 0, model, "input");
+        await Browse(page, 1, HandlerTests.ProgramBeside(model), "span.field-hint");
     }
 
     [Fact]
-    public void Load_Model_checks_its_inputs_and_exports_nothing()
+    public async Task Load_Model_checks_its_inputs_and_exports_nothing()
     {
         var page = Render<EtabsHome>();
-        Press(page, "Load Model");
+        await Press(page, "Load Model");
         Assert.Equal("Please select an ETABS model file.", page.Find(".field-error").TextContent);
 
         var model = HandlerTests.CopyModel();
-        Browse(page, 0, model, "input");
-        Browse(page, 1, Path.Combine(Desktop, "ETABS.exe"), "span.field-hint");
-        Press(page, "Load Model");
+        await Browse(page, 0, model, "input");
+        await Browse(page, 1, Path.Combine(Desktop, "ETABS.exe"), "span.field-hint");
+        await Press(page, "Load Model");
 
         Assert.Equal("ETABS executable not found. Please verify the path.", page.Find(".field-error").TextContent);
         Assert.Empty(Directory.GetFiles(Path.GetDirectoryName(model), "*.ejson"));
     }
 
     [Fact]
-    public void Load_Model_offers_the_load_cases_and_combinations_and_Back_returns()
+    public async Task Load_Model_offers_the_load_cases_and_combinations_and_Back_returns()
     {
-        var page = OpenWith(HandlerTests.CopyModel());
+        var page = await OpenWith(HandlerTests.CopyModel());
 
-        Press(page, "Load Model", until: "Export Results");
+        await Press(page, "Load Model", until: "Export Results");
         Assert.Equal(new[] { "Load Cases", "Dead", "Live", "Load Combinations", "ULS" }, page.FindAll(".option-group span").Select(s => s.TextContent));
 
-        Press(page, "Back", until: "Load Model");
+        await Press(page, "Back", until: "Load Model");
         Assert.Contains("Export Options", page.Markup);
     }
 
     [Fact]
-    public void Export_Results_writes_the_ejson_file_for_the_chosen_cases()
+    public async Task Export_Results_writes_the_ejson_file_for_the_chosen_cases()
     {
         var model = HandlerTests.CopyModel();
-        var page = OpenWith(model);
-        Press(page, "Load Model", until: "Export Results");
-        Untick(page, "Dead");
+        var page = await OpenWith(model);
+        await Press(page, "Load Model", until: "Export Results");
+        await Untick(page, "Dead");
 
-        Press(page, "Export Results", until: "Export successful");
+        await Press(page, "Export Results", until: "Export successful");
 
         var file = Path.ChangeExtension(model, "ejson");
         Assert.Equal(file, page.Find(".export-success-path").TextContent);
@@ -158,18 +159,18 @@ public class EtabsPageTests : PageTests
     }
 
     [Fact]
-    public void Without_frame_results_Load_Model_exports_at_once_and_Open_Folder_shows_it()
+    public async Task Without_frame_results_Load_Model_exports_at_once_and_Open_Folder_shows_it()
     {
         var model = HandlerTests.CopyModel(change: m => m.Remove("Story Stiffness"));
-        var page = OpenWith(model);
-        Untick(page, "Frame Results");
+        var page = await OpenWith(model);
+        await Untick(page, "Frame Results");
 
-        Press(page, "Load Model", until: "Export successful");
+        await Press(page, "Load Model", until: "Export successful");
         Assert.DoesNotContain("Export Results", page.Markup);
         Assert.Contains("Completed with warnings:", page.Markup);
         Assert.True(File.Exists(Path.ChangeExtension(model, "ejson")));
 
-        page.Find("button.btn-open-folder").Click();
+        await page.Find("button.btn-open-folder").ClickAsync(new MouseEventArgs());
         var opened = Path.Combine(Desktop, "explorer.exe.opened");
         Assert.True(SpinWait.SpinUntil(() => File.Exists(opened) && File.ReadAllText(opened).Trim().Length > 0, Wait));
         Assert.Equal(Path.GetDirectoryName(model), File.ReadAllText(opened).Trim());
@@ -184,25 +185,25 @@ public class SAP2000PageTests : PageTests
     }
 
     [Fact]
-    public void Load_Model_then_Export_Results_writes_the_s2json_file()
+    public async Task Load_Model_then_Export_Results_writes_the_s2json_file()
     {
         Install("SAP2000 26", "SAP2000.exe");
         var model = HandlerTests.CopyModel(".sdb");
         var page = Render<SAP2000Home>();
-        Browse(page, 0, model, "input");
+        await Browse(page, 0, model, "input");
 
-        Press(page, "Load Model", until: "Export Results");
-        Press(page, "Export Results", until: "Export successful");
+        await Press(page, "Load Model", until: "Export Results");
+        await Press(page, "Export Results", until: "Export successful");
 
         Assert.Equal(Path.ChangeExtension(model, "s2json"), page.Find(".export-success-path").TextContent);
     }
 
     [Fact]
-    public void An_empty_model_path_is_refused()
+    public async Task An_empty_model_path_is_refused()
     {
         var page = Render<SAP2000Home>();
 
-        Press(page, "Load Model");
+        await Press(page, "Load Model");
 
         Assert.Equal("Please select an SAP2000 model file.", page.Find(".field-error").TextContent);
     }
