@@ -20,7 +20,7 @@ namespace CSiAPIv1
 
     public enum eFrameDesignOrientation { Column = 1, Beam, Brace }
 
-    public enum eLoadPatternType { Dead = 1, SuperDead, Live, ReducibleLive, RoofLive, Notional, Seismic, Wind, Snow, Construction, Temperature, Other }
+    public enum eLoadPatternType { Dead = 1, SuperDead, Live, ReduceLive, Rooflive, PatternLive, Notional, Quake, Wind, Snow, Construction, Prestress, Temperature, Other }
 
     public enum eLoadCaseType { LinearStatic = 1, NonlinearStatic, Modal, ResponseSpectrum, Buckling, Hyperstatic }
 
@@ -152,9 +152,14 @@ namespace CSiAPIv1
             return records.Select(r => r.GetValueOrDefault(field)).ToArray();
         }
 
+        /// <summary>
+        /// The tables' words for the load pattern types that the API names otherwise.
+        /// </summary>
+        private static readonly Dictionary<string, string> TypeWords = new() { ["Seismic"] = "Quake", ["Reducible Live"] = "ReduceLive" };
+
         internal static bool Parse<T>(string text, ref T value) where T : struct, Enum
         {
-            if (!Enum.TryParse((text ?? "").Replace(" ", ""), out T parsed))
+            if (!Enum.TryParse(TypeWords.GetValueOrDefault(text ?? "", text ?? "").Replace(" ", ""), true, out T parsed))
             {
                 return false;
             }

@@ -126,6 +126,91 @@ public class HandlerTests
         Assert.Single(m.ColumnReinforcements);
     }
 
+    private static void Row(JObject model, string table, params string[] values)
+    {
+        ((JArray)model[table]).Add(new JArray(values));
+    }
+
+    private static double[] Axis(string axis) => axis.Split(',').Select(double.Parse).ToArray();
+
+    [Fact]
+    public void Frames_and_sections_keep_their_own_direction_and_shape()
+    {
+        var model = CopyModel(change: m =>
+        {
+            var frames = ((JArray)m["Frame Assignments - Summary"]).ToDictionary(f => (string)f[2]);
+            (frames["B1"][6], frames["B1"][7], frames["B2"][6], frames["B2"][7]) = ("7", "3", "6", "5");
+            (frames["C3"][5], frames["C4"][5]) = ("PIPE500", "BOX500");
+            var sections = (JArray)m["Frame Section Property Definitions - Summary"];
+            foreach (var (name, shape) in new[] { ("PIPE500", "Concrete Pipe"), ("BOX500", "Concrete Box") })
+            {
+                var section = (JArray)sections[1].DeepClone();
+                (section[0], section[2]) = (name, shape);
+                sections.Add(section);
+            }
+            m["Frame Section Property Definitions - Concrete Pipe"] = new JArray(new JArray("Name", "t3", "tw"), new JArray("PIPE500", "500", "100"));
+            m["Frame Section Property Definitions - Concrete Box"] = new JArray(new JArray("Name", "t3", "t2", "tf", "tw"), new JArray("BOX500", "500", "400", "80", "60"));
+        });
+
+        var (_, m) = ReadExchange(Export(new ETABSHandler(ProgramBeside(model)), model, new[] { "Dead" }, Array.Empty<string>()));
+
+        // A beam that runs in -Y or in -X points its local x-axis the way it runs.
+        Assert.Equal(new[] { 0.0, -1, 0 }, Axis(m.Frames.Single(f => f.Name == "B1").LocalAxisX));
+        Assert.Equal(new[] { -1.0, 0, 0 }, Axis(m.Frames.Single(f => f.Name == "B2").LocalAxisX));
+        Assert.Equal(new[] { 0.0, 1, 0 }, Axis(m.Frames.Single(f => f.Name == "B2").LocalAxisZ));
+        // A concrete pipe is read from its own table; a concrete box keeps its own shape.
+        Assert.Equal(new[] { "PIPE500:Concrete Pipe:500;100", "BOX500:Concrete Box:500;400;80;60" }, m.CrossSections.Skip(2).Select(c => $"{c.Name}:{c.Shape}:{c.Parameters}"));
+    }
+
+    [Fact]
+    public void Loads_patterns_and_cases_keep_their_own_direction_and_type()
+    {
+        var model = CopyModel(change: m =>
+        {
+            Row(m, "Area Load Assignments - Uniform", "Story1", "F1", "F1", "Live", "Local-1", "0.003", "al3");
+            Row(m, "Area Load Assignments - Non-uniform", "Story1", "W1", "W1", "Dead", "Gravity", "0", "0", "0.001", "0", "None", "an1");
+            Row(m, "Area Load Assignments - Temperature", "Story1", "F1", "F1", "Dead", "Temperature", "20", "at1");
+            Row(m, "Load Pattern Definitions", "SDL", "No", "Super Dead", "0", "lp3");
+            Row(m, "Load Pattern Definitions", "EQ", "No", "Seismic", "0", "lp4");
+            Row(m, "Load Pattern Definitions", "W1", "No", "Wind", "0", "lp5");
+            Row(m, "Load Pattern Definitions", "W2", "No", "Wind", "0", "lp6");
+            m["Load Pattern Definitions - Auto Wind - Eurocode 1 2005"] = new JArray(new JArray("Name"), new JArray("W1"));
+            Row(m, "Load Case Definitions - Summary", "SDL", "Linear Static", "Super Dead");
+            Row(m, "Load Case Definitions - Summary", "EQ", "Linear Static", "Seismic");
+            Row(m, "Load Case Definitions - Linear Static", "SDL", "Load", "SDL", "1");
+            Row(m, "Load Case Definitions - Linear Static", "EQ", "Load", "EQ", "1");
+        });
+
+        var handler = new ETABSHandler(ProgramBeside(model));
+        var (_, m) = ReadExchange(Export(handler, model, new[] { "Dead" }, Array.Empty<string>()));
+
+        // A load along the area's local 1-axis follows the area's first edge; the others take no leftover direction.
+        Assert.Equal(new[] { "F1:0,0,-1", "W1:1,0,0", "F1:1,0,0", "W1:0,0,-1", "F1:" }, m.ShellLoads.Select(l => $"{l.Member}:{l.LoadVector}"));
+        // A wind pattern without automatic wind loads is still a load pattern.
+        Assert.Equal(new[] { "Dead", "Live", "SDL", "EQ", "W1", "W2" }, m.LoadPatterns.Select(p => p.Name));
+        // The API names pattern types without spaces: Super Dead is SuperDead, Seismic is Quake.
+        Assert.Equal(new[] { "Permanent", "Imposed", "Permanent", "Seismic" }, m.LoadCases.Select(c => c.ActionType));
+        Assert.Equal("", handler.ExportErrors);
+    }
+
+    [Fact]
+    public void Design_rows_with_decimal_bar_counts_or_without_a_pier_summary_still_export()
+    {
+        var model = CopyModel(change: m =>
+        {
+            Row(m, "Concrete Beam Design Summary - ACI 318-19", "Story2", "B1", "B2", "0", "450", "2.5", "480", "300", "2.5", "480", "0.3");
+            Row(m, "Area Assignments - Pier Labels", "Story1", "W2", "W2", "P2");
+        });
+
+        var handler = new ETABSHandler(ProgramBeside(model));
+        var (_, m) = ReadExchange(Export(handler, model, new[] { "Dead" }, Array.Empty<string>()));
+
+        Assert.Equal("", handler.ExportErrors);
+        var b2 = m.BeamReinforcements.Single(b => b.Name == "B2").Reinforcements[0];
+        Assert.Equal((450.0, 2.5, 2.5), (b2.Ast, b2.AstTotal, b2.AsbTotal));
+        Assert.Equal("P1", m.WallReinforcements.Single().Name);
+    }
+
     [Fact]
     public void A_failing_step_is_reported_and_the_file_still_written()
     {

@@ -617,7 +617,7 @@ namespace BrisaRex.ETABS
                         case "Concrete Tee":
                         case "Concrete Box":
                         case "Concrete Cross":
-                            ConType = (shp == "Concrete L") ? "L Shape" : "T Shape";
+                            ConType = (shp == "Concrete L") ? "L Shape" : (shp == "Concrete Tee") ? "T Shape" : shp;
                             stlType = "Concrete";
                             SAPModel.DatabaseTables.GetTableForDisplayArray("Frame Section Property Definitions - " + shp, ref conFieldKeyList, "", ref conTableVersion, ref conHeaders, ref ConNumRecords, ref ConDataHeader);
                             conCol = conHeaders.Length;
@@ -745,7 +745,7 @@ namespace BrisaRex.ETABS
                         case "Concrete Pipe":
                             ConType = shp;
                             stlType = (shp == "Concrete Pipe") ? "Concrete" : "Steel";
-                            SAPModel.DatabaseTables.GetTableForDisplayArray("Frame Section Property Definitions - Steel Pipe", ref conFieldKeyList, "", ref conTableVersion, ref conHeaders, ref ConNumRecords, ref ConDataHeader);
+                            SAPModel.DatabaseTables.GetTableForDisplayArray("Frame Section Property Definitions - " + shp, ref conFieldKeyList, "", ref conTableVersion, ref conHeaders, ref ConNumRecords, ref ConDataHeader);
                             conCol = conHeaders.Length;
                             for (int j = 0; j < conCol; j++)
                             {
@@ -1805,6 +1805,8 @@ namespace BrisaRex.ETABS
             double[] values = null;
             string joint1 = "";
             string joint2 = "";
+            int numberPoints = 0;
+            string[] areaPoints = null;
             double xp = 0;
             double yp = 0;
             double zp = 0;
@@ -1828,7 +1830,9 @@ namespace BrisaRex.ETABS
                 SAPModel.AreaObj.GetLoadUniform(AreaLoadAssDataHeader[i * AreaLoadAssField + nameIndex], ref numberItems, ref areaNames, ref loadPat, ref cSys, ref directions, ref values, eItemType.Objects);
                 SAPModel.LoadPatterns.GetLoadType(AreaLoadAssDataHeader[i * AreaLoadAssField + loadPatternIndex], ref lpType);
 
-                SAPModel.FrameObj.GetPoints(AreaLoadAssDataHeader[i * AreaLoadAssField + nameIndex], ref joint1, ref joint2);
+                SAPModel.AreaObj.GetPoints(AreaLoadAssDataHeader[i * AreaLoadAssField + nameIndex], ref numberPoints, ref areaPoints);
+                joint1 = areaPoints[0];
+                joint2 = areaPoints[1];
                 List<Vector3> points = new();
                 SAPModel.PointObj.GetCoordCartesian(joint1, ref xp, ref yp, ref zp, "Global");
                 points.Add(new Vector3() { X = (float)xp, Y = (float)yp, Z = (float)zp });
@@ -1915,7 +1919,7 @@ namespace BrisaRex.ETABS
                     LoadGroup = lpType.ToString(),
                     IfUniform = false,
                     IfLocalized = false,
-                    LoadVector = dir
+                    LoadVector = AreaLoadAssDataHeader[i * AreaLoadAssField + 4] switch { "Gravity" or "Gravity Proj" => "0,0,-1", "Global-X" or "Global-X Proj" => "1,0,0", "Global-Y" or "Global-Y Proj" => "0,1,0", _ => "" }
                 });
             }
 
@@ -1944,7 +1948,7 @@ namespace BrisaRex.ETABS
                     LoadGroup = lpType.ToString(),
                     IfUniform = false,
                     IfLocalized = false,
-                    LoadVector = dir
+                    LoadVector = ""
                 });
             }
             SAPModel.DatabaseTables.GetTableForDisplayArray("Area Load Assignments - Wind Pressure Coefficients", ref fieldKeyList, "", ref tableVersion, ref AreaLoadAssHeaders, ref AreaLoadAssRecordCount, ref AreaLoadAssDataHeader);
@@ -1971,7 +1975,7 @@ namespace BrisaRex.ETABS
                     LoadGroup = lpType.ToString(),
                     IfUniform = false,
                     IfLocalized = false,
-                    LoadVector = dir
+                    LoadVector = ""
                 });
             }
         }
@@ -2165,7 +2169,7 @@ namespace BrisaRex.ETABS
                             }
                         }
                         SAPModel.DatabaseTables.GetTableForDisplayArray(tOption, ref autoFieldKeyList, "", ref autoTableVersion, ref headers, ref rowCount, ref importLogg);
-                        if (importLogg != null)
+                        if (importLogg != null && Enumerable.Range(0, rowCount).Any(j => importLogg[j * headers.Length] == LoadPatternDataHeader[i * LoadPatternField]))
                         {
                             int fieldCount = headers.Length;
                             for (int j = 0; j < rowCount; j++)
@@ -2220,7 +2224,7 @@ namespace BrisaRex.ETABS
                             }
                         }
                         SAPModel.DatabaseTables.GetTableForDisplayArray(tOption, ref autoFieldKeyList, "", ref autoTableVersion, ref headers, ref rowCount, ref importLogg);
-                        if (importLogg != null)
+                        if (importLogg != null && Enumerable.Range(0, rowCount).Any(j => importLogg[j * headers.Length] == LoadPatternDataHeader[i * LoadPatternField]))
                         {
                             int fieldCount = headers.Length;
                             for (int j = 0; j < fieldCount; j++)
@@ -2341,24 +2345,25 @@ namespace BrisaRex.ETABS
             for (int i = 0; i < count; i++)
             {
                 multiplier = "";
+                actiontype = "";
                 SAPModel.LoadCases.GetTypeOAPI_1(table[i * num], ref type, ref subType, ref loadPatType, ref designTypeOption, ref auto);
                 switch (loadPatType.ToString())
                 {
                     case "Dead":
-                    case "Super Dead":
+                    case "SuperDead":
                         actiontype = "Permanent";
                         break;
                     case "Live":
-                    case "Reducible Live":
-                    case "Roof Live":
-                    case "Pattern Live":
+                    case "ReduceLive":
+                    case "Rooflive":
+                    case "PatternLive":
                     case "Pattern Live - Auto":
                         actiontype = "Imposed";
                         break;
                     case "Notional":
                         actiontype = "Notional";
                         break;
-                    case "Seismic":
+                    case "Quake":
                     case "Seismic (Drift)":
                         actiontype = "Seismic";
                         break;
@@ -2371,7 +2376,7 @@ namespace BrisaRex.ETABS
                     case "Construction":
                         actiontype = "Construction";
                         break;
-                    case "Prestress-Final":
+                    case "Prestress":
                     case "Prestress-Transfer":
                         actiontype = "Prestress";
                         break;
@@ -3073,6 +3078,10 @@ namespace BrisaRex.ETABS
                             table[j * fieldCount + 9] = "0";
                         if (pierLabel == table[j * fieldCount + 1] && areaStories[i] == table[j * fieldCount])
                         {
+                            shearMajorMax = shearMajorMin = shearMajorStart = shearMajorMiddle = shearMajorEnd = 0;
+                            shearMinorMax = shearMinorMin = shearMinorStart = shearMinorMiddle = shearMinorEnd = 0;
+                            momentMajorMax = momentMajorMin = momentMajorStart = momentMajorMiddle = momentMajorEnd = 0;
+                            momentMinorMax = momentMinorMin = momentMinorStart = momentMinorMiddle = momentMinorEnd = 0;
                             for (int k = j; k < numberRecords; k += 2)
                             {
                                 max5 = float.Parse(table[k * fieldCount + 5]);
@@ -3354,7 +3363,7 @@ namespace BrisaRex.ETABS
                         }
                         if (!string.IsNullOrEmpty(asTot1))
                         {
-                            int tmpAst1Total = int.Parse(asTot1);
+                            float tmpAst1Total = float.Parse(asTot1);
                             if (tmpRein.AstTotal < tmpAst1Total)
                             {
                                 tmpRein.AstTotal = tmpAst1Total;
@@ -3378,7 +3387,7 @@ namespace BrisaRex.ETABS
                         }
                         if (!string.IsNullOrEmpty(asTot2))
                         {
-                            int tmpAst2Total = int.Parse(asTot2);
+                            float tmpAst2Total = float.Parse(asTot2);
                             if (tmpRein.AsbTotal < tmpAst2Total)
                             {
                                 tmpRein.AsbTotal = tmpAst2Total;
@@ -3622,6 +3631,7 @@ namespace BrisaRex.ETABS
                 for (int i = 0; i < numberRecords; i++)
                 {
                     ReportStepProgress(i, numberRecords);
+                    if (!reinforcementPercent.ContainsKey(assDataHeaders[i * tempCol + labelIndex]) || !reinforcementPercent[assDataHeaders[i * tempCol + labelIndex]].ContainsKey(assDataHeaders[i * tempCol + storyIndex])) { continue; }
                     if (wallReinforcement == null || frame_id != assDataHeaders[i * tempCol + labelIndex])
                     {
                         frame_id = assDataHeaders[i * tempCol + labelIndex];

@@ -371,11 +371,11 @@ namespace BrisaRex.CSI
 
             if (point2.X - point1.X != 0)
             {
-                phi = Math.Atan((point2.Y - point1.Y) / (point2.X - point1.X));
+                phi = Math.Atan2(point2.Y - point1.Y, point2.X - point1.X);
             }
             else if (point2.Y - point1.Y != 0)
             {
-                phi = Math.PI / 2;
+                phi = Math.Sign(point2.Y - point1.Y) * Math.PI / 2;
             }
 
             double psi = Math.Atan((point2.Z - point1.Z) / H);
