@@ -107,9 +107,9 @@ namespace BrisaRex.ETABS
                 if (val != 1)//Only export orthogonalGrid
                 {
                     double xo = 0, yo = 0, rz = 0, bubbleSize = 0;
-                    bool visible = false;
-                    string brobM = string.Empty, brobP = string.Empty;
-                    int color = 0;
+                    bool storyRangeIsDefault = false;
+                    string topStory = string.Empty, bottomStory = string.Empty;
+                    int gridColor = 0;
                     int numberLinesX;
                     int numberLinesY;
                     switch (type)
@@ -120,12 +120,12 @@ namespace BrisaRex.ETABS
                             string[] grdIDArrX = new string[1];
                             double[] ordMinRadArrX = new double[1];
                             bool[] visArrX = new bool[1];
-                            string[] spcRadArrX = new string[1];
+                            string[] bubbleLocArrX = new string[1];
                             string[] grdIDArrY = new string[1];
                             double[] ordMinRadArrY = new double[1];
                             bool[] visArrY = new bool[1];
-                            string[] spcAngArrY = new string[1];
-                            if (SAPModel.GridSys.GetGridSysCylindrical(names[i], ref xo, ref yo, ref rz, ref visible, ref brobM, ref brobP, ref bubbleSize, ref color, ref numberLinesX, ref grdIDArrX, ref ordMinRadArrX, ref visArrX, ref spcRadArrX, ref numberLinesY, ref grdIDArrY, ref ordMinRadArrY, ref visArrY, ref spcAngArrY) == 0)
+                            string[] bubbleLocArrY = new string[1];
+                            if (SAPModel.GridSys.GetGridSysCylindrical(names[i], ref xo, ref yo, ref rz, ref storyRangeIsDefault, ref topStory, ref bottomStory, ref bubbleSize, ref gridColor, ref numberLinesX, ref grdIDArrX, ref ordMinRadArrX, ref visArrX, ref bubbleLocArrX, ref numberLinesY, ref grdIDArrY, ref ordMinRadArrY, ref visArrY, ref bubbleLocArrY) == 0)
                             {
                                 List<GridLine> xGridLines = new List<GridLine>();
                                 List<GridLine> yGridLines = new List<GridLine>();
@@ -170,8 +170,8 @@ namespace BrisaRex.ETABS
                             double[] ordArrY = new double[1];
                             bool[] visArrXC = new bool[1];
                             bool[] visArrYC = new bool[1];
-                            string[] spcArrX = new string[1];
-                            string[] spcArrY = new string[1];
+                            string[] bubbleLocArrXC = new string[1];
+                            string[] bubbleLocArrYC = new string[1];
                             string[] grdIDArrZC = new string[1];
                             string[] bbLoc = new string[1];
                             double[] ordArrX1 = new double[1];
@@ -179,7 +179,7 @@ namespace BrisaRex.ETABS
                             double[] ordArrX2 = new double[1];
                             double[] ordArrY2 = new double[1];
                             bool[] visArrZC = new bool[1];
-                            if (SAPModel.GridSys.GetGridSysCartesian(names[i], ref xo, ref yo, ref rz, ref visible, ref brobM, ref brobP, ref bubbleSize, ref color, ref numberLinesX, ref grdIDArrXC, ref ordArrX, ref visArrXC, ref spcArrX, ref numberLinesY, ref grdIDArrYC, ref ordArrY, ref visArrYC, ref spcArrY, ref numberLinesZ, ref grdIDArrZC, ref ordArrX1, ref ordArrY1, ref ordArrX2, ref ordArrY2, ref visArrZC, ref bbLoc) == 0)
+                            if (SAPModel.GridSys.GetGridSysCartesian(names[i], ref xo, ref yo, ref rz, ref storyRangeIsDefault, ref topStory, ref bottomStory, ref bubbleSize, ref gridColor, ref numberLinesX, ref grdIDArrXC, ref ordArrX, ref visArrXC, ref bubbleLocArrXC, ref numberLinesY, ref grdIDArrYC, ref ordArrY, ref visArrYC, ref bubbleLocArrYC, ref numberLinesZ, ref grdIDArrZC, ref ordArrX1, ref ordArrY1, ref ordArrX2, ref ordArrY2, ref visArrZC, ref bbLoc) == 0)
                             {
                                 List<GridLine> xGridLines = new List<GridLine>();
                                 List<GridLine> yGridLines = new List<GridLine>();
@@ -234,72 +234,72 @@ namespace BrisaRex.ETABS
         }
         protected override void ExportStorey()
         {
+            string[] fieldKeyList = null;
+            int tableVersion = 0;
             string[] fieldsKeysIncluded = null;
-            int numFatalErrors = 0;
-            string[] importLogg = null;
-            int count = 0;
+            int numberRecords = 0;
             string[] massSumDataHeader = null;
-            int massSumNumRecords = SAPModel.DatabaseTables.GetTableForDisplayArray("Mass Summary by Story", ref fieldsKeysIncluded, "", ref numFatalErrors, ref importLogg, ref count, ref massSumDataHeader);
+            int retMassSum = SAPModel.DatabaseTables.GetTableForDisplayArray("Mass Summary by Story", ref fieldKeyList, "", ref tableVersion, ref fieldsKeysIncluded, ref numberRecords, ref massSumDataHeader);
             double simElev = 0;
             int numStories = 0;
             string[] StoryNames = null;
             double[] StoryHeights = null;
             double[] StoryElevations = null;
-            bool[] IsMasterFloorz = null;
-            string[] SimilarToz = null;
-            bool[] SpliceAbovez = null;
-            double[] SpliceHeightz = null;
-            int[] Colorz = null;
-            string Gui = "";
+            bool[] IsMasterStory = null;
+            string[] SimilarToStory = null;
+            bool[] SpliceAbove = null;
+            double[] SpliceHeight = null;
+            int[] Color = null;
+            string storyGuid = "";
             // Get all stories
-            int retStories = SAPModel.Story.GetStories_2(ref simElev, ref numStories, ref StoryNames, ref StoryHeights, ref StoryElevations, ref IsMasterFloorz, ref SimilarToz, ref SpliceAbovez, ref SpliceHeightz, ref Colorz);
+            int retStories = SAPModel.Story.GetStories_2(ref simElev, ref numStories, ref StoryNames, ref StoryHeights, ref StoryElevations, ref IsMasterStory, ref SimilarToStory, ref SpliceAbove, ref SpliceHeight, ref Color);
 
             string[] storyDefDataHeader = null;
-            int defNumRecords = SAPModel.DatabaseTables.GetTableForDisplayArray("Tower and Base Story Definitions", ref fieldsKeysIncluded, "", ref numFatalErrors, ref importLogg, ref count, ref storyDefDataHeader);
+            int retStoryDefs = SAPModel.DatabaseTables.GetTableForDisplayArray("Tower and Base Story Definitions", ref fieldKeyList, "", ref tableVersion, ref fieldsKeysIncluded, ref numberRecords, ref storyDefDataHeader);
 
             // Find column indices for the required names in the header row
-            List<string> headers = importLogg.ToList();
+            List<string> headers = fieldsKeysIncluded.ToList();
             int colorIndex = headers.IndexOf("Color");
             int guidIndex = headers.IndexOf("GUID");
             int notesIndex = headers.IndexOf("Notes");
-            int tower = headers.IndexOf("BSName");
-            int heigh = headers.IndexOf("BSElev");
-            int gui = headers.IndexOf("BSColor");
+            int baseNameIndex = headers.IndexOf("BSName");
+            int baseElevIndex = headers.IndexOf("BSElev");
+            int baseColorIndex = headers.IndexOf("BSColor");
             if (retStories == 0)
             {
-                if (defNumRecords == 0)
+                if (retStoryDefs == 0)
                 {
                     if (storyDefDataHeader[guidIndex] == null)
                         storyDefDataHeader[guidIndex] = "";
 
-                    if (storyDefDataHeader[heigh] == null)
-                        storyDefDataHeader[heigh] = "0";
+                    if (storyDefDataHeader[baseElevIndex] == null)
+                        storyDefDataHeader[baseElevIndex] = "0";
 
-                    if (storyDefDataHeader[tower] == null)
-                        storyDefDataHeader[tower] = "";
+                    if (storyDefDataHeader[baseNameIndex] == null)
+                        storyDefDataHeader[baseNameIndex] = "";
                     else
                         for (int t = 0; t < massSumDataHeader.Length; t += 4) // Skip 3 fields per row
                         {
                             // Check the first column of each row
-                            if (massSumDataHeader[t] == storyDefDataHeader[tower])
+                            if (massSumDataHeader[t] == storyDefDataHeader[baseNameIndex])
                             {
                                 float.Parse(massSumDataHeader[t + 1]);
                                 break;
                             }
                         }
 
-                    Model.Stories.Add(new Storey() { Name = storyDefDataHeader[tower], StoreyElevation = float.Parse(storyDefDataHeader[heigh]) });
+                    Model.Stories.Add(new Storey() { Name = storyDefDataHeader[baseNameIndex], StoreyElevation = float.Parse(storyDefDataHeader[baseElevIndex]) });
                 }
 
                 // Add each story with its elevation
                 for (int i = 0; i < numStories; i++)
                 {                    
                     ReportStepProgress(i, numStories);
-                    SAPModel.Story.GetGUID(StoryNames[i], ref Gui);
+                    SAPModel.Story.GetGUID(StoryNames[i], ref storyGuid);
 
-                    if (Gui == null)
+                    if (storyGuid == null)
                     {
-                        Gui = StoryNames[i];
+                        storyGuid = StoryNames[i];
                     }
 
                     for (int j = 0; j < massSumDataHeader.Length; j += 4) // Skip 3 fields per row
@@ -536,7 +536,7 @@ namespace BrisaRex.ETABS
                 {
                     SAPModel.PropFrame.GetSectProps(SectId, ref area, ref as2, ref as3, ref torsion, ref i22, ref i33, ref s22, ref s33, ref z22, ref z33, ref r22, ref r33);
 
-                    if (SAPModel.PropMaterial.GetMPIsotropic(SectDataHeader[i * SectCol + 1], ref eModulus, ref poissonRatio, ref thermalCoeff, ref shearModulus) == 0)
+                    if (SAPModel.PropMaterial.GetMPIsotropic(SectDataHeader[i * SectCol + SectMatIndex], ref eModulus, ref poissonRatio, ref thermalCoeff, ref shearModulus) == 0)
                     {
                         eModx = (float)eModulus;
                         eMody = (float)eModulus;
@@ -1052,11 +1052,11 @@ namespace BrisaRex.ETABS
                     }
                     Model.CrossSections.Add(new CrossSection()
                     {
-                        Name = SectDataHeader[i * SectCol],
+                        Name = SectDataHeader[i * SectCol + SectNameIndex],
                         Type = stlType,
                         Shape = ConType,
                         Parameters = ConParam,
-                        Material = SectDataHeader[i * SectCol + 1],
+                        Material = SectDataHeader[i * SectCol + SectMatIndex],
                         Area = (float)area,
                         Ix = (float)i33,
                         Iy = (float)i22,
@@ -1197,13 +1197,13 @@ namespace BrisaRex.ETABS
                 if (result == 0)
                 {
                     double ux = 0, uy = 0, uz = 0;
-                    int springOption = 0, numberseats = 0;
-                    string pureLoaded = "";
-                    double seatLength = 0, seatWidth = 0;
-                    int numberSeatsOption = 0;
-                    string area = String.Empty;
+                    int nonlinearOption = 0, springOption = 0;
+                    string soilProfile = "";
+                    double endLengthRatio = 0, period = 0;
+                    int color = 0;
+                    string guid = String.Empty;
                     string Description = String.Empty;
-                    if (SAPModel.PropAreaSpring.GetAreaSpringProp(areaSpring, ref ux, ref uy, ref uz, ref springOption,ref numberseats, ref pureLoaded, ref seatLength, ref seatWidth, ref numberSeatsOption, ref Description, ref area) == 0)
+                    if (SAPModel.PropAreaSpring.GetAreaSpringProp(areaSpring, ref ux, ref uy, ref uz, ref nonlinearOption,ref springOption, ref soilProfile, ref endLengthRatio, ref period, ref color, ref Description, ref guid) == 0)
                     {
                         Model.AreaSupports.Add(new ShellSupport()
                         {
@@ -1212,7 +1212,7 @@ namespace BrisaRex.ETABS
                             uxStiffness = (float)ux,
                             uyStiffness = (float)uy,
                             uzStiffness = (float)uz,
-                            ID = area,
+                            ID = guid,
                             Description = Description
                         });
                     }
@@ -1227,7 +1227,7 @@ namespace BrisaRex.ETABS
             string frameSection = "";
             string frameMat = "";
             int numPoints = 0;
-            double curveLength = 0;
+            double tension = 0;
             int numSegments = 0;
             double[] wx = null;
             double[] wy = null;
@@ -1240,17 +1240,17 @@ namespace BrisaRex.ETABS
             int cardinalPointNumber = 0;
             bool mirror2 = false;
             bool stiffTransform = false;
-            double[] ote = null;
-            double[] jte = null;
+            double[] startOffset = null;
+            double[] endOffset = null;
             string insertionCSys = "";
             double localAngle = 0;
             bool advancedAxes = false;
             string startNode = "";
             string endNode = "";
-            bool[] relmend = null;
-            bool[] relmenz = null;
-            double[] relspl = null;
-            double[] relspz = null;
+            bool[] startReleases = null;
+            bool[] endReleases = null;
+            double[] startValues = null;
+            double[] endValues = null;
             float length = 0;
             int numbPoint = 0;
             string[] pName = null;
@@ -1301,7 +1301,7 @@ namespace BrisaRex.ETABS
                 }
 
                 SAPModel.FrameObj.GetLabelFromName(FramesNames[i], ref label, ref storey);
-                SAPModel.FrameObj.GetCurved_2(FramesNames[i], ref numPoints, ref curveLength, ref numSegments, ref wx, ref wy, ref wz);
+                SAPModel.FrameObj.GetCurved_2(FramesNames[i], ref numPoints, ref tension, ref numSegments, ref wx, ref wy, ref wz);
                 SAPModel.PropFrame.GetModifiers(frameSection, ref modifiers);               
                 SAPModel.FrameObj.GetGUID(FramesNames[i], ref frameGuid);
                 SAPModel.FrameObj.GetDesignOrientation(FramesNames[i], ref orientation);
@@ -1310,10 +1310,10 @@ namespace BrisaRex.ETABS
 
                 SAPModel.FrameObj.GetModifiers(FramesNames[i], ref modifiers);
 
-                SAPModel.FrameObj.GetInsertionPoint(FramesNames[i], ref cardinalPointNumber, ref mirror2, ref stiffTransform, ref ote, ref jte, ref insertionCSys);
+                SAPModel.FrameObj.GetInsertionPoint(FramesNames[i], ref cardinalPointNumber, ref mirror2, ref stiffTransform, ref startOffset, ref endOffset, ref insertionCSys);
                 SAPModel.FrameObj.GetLocalAxes(FramesNames[i], ref localAngle, ref advancedAxes);
                 SAPModel.FrameObj.GetPoints(FramesNames[i], ref startNode, ref endNode);
-                SAPModel.FrameObj.GetReleases(FramesNames[i], ref relmend, ref relmenz, ref relspl, ref relspz);
+                SAPModel.FrameObj.GetReleases(FramesNames[i], ref startReleases, ref endReleases, ref startValues, ref endValues);
                 if (numPoints == 0)
                 {
                     nodes = startNode + ";" + endNode;
@@ -1429,17 +1429,17 @@ namespace BrisaRex.ETABS
                 });
 
                 //Add FrameOffset
-                if (ote[0] != 0 || ote[1] != 0 || ote[2] != 0 || jte[0] != 0 || jte[1] != 0 || jte[2] != 0)
+                if (startOffset[0] != 0 || startOffset[1] != 0 || startOffset[2] != 0 || endOffset[0] != 0 || endOffset[1] != 0 || endOffset[2] != 0)
                 {
                     Model.FrameOffsets.Add(new FrameOffset()
                     {
                         Name = FramesNames[i],
-                        X1 = (float)ote[0],
-                        Y1 = (float)ote[1],
-                        Z1 = (float)ote[2],
-                        X2 = (float)jte[0],
-                        Y2 = (float)jte[1],
-                        Z2 = (float)jte[2]
+                        X1 = (float)startOffset[0],
+                        Y1 = (float)startOffset[1],
+                        Z1 = (float)startOffset[2],
+                        X2 = (float)endOffset[0],
+                        Y2 = (float)endOffset[1],
+                        Z2 = (float)endOffset[2]
                     });
                 }
 
@@ -1493,13 +1493,13 @@ namespace BrisaRex.ETABS
             int areaSecFieldCount = AreaSecHeaders.Length;
             int areaAddLocAxFieldCount = AreaAddLocAxHeaders.Length;
             // Find column indices for the required names in the header row
-            List<string> AreaSummmaryheaders = AreaSummaryHeaders.ToList();
+            List<string> AreaSummaryHeadersList = AreaSummaryHeaders.ToList();
             List<string> AreaSecHeadersList = AreaSecHeaders.ToList();
             List<string> AreaAddLocAxHeadersList = AreaAddLocAxHeaders.ToList();
-            int storyIndex = AreaSummmaryheaders.IndexOf("Story");
-            int sectPropCol = AreaSummmaryheaders.IndexOf("SectProp");
-            int nameIndex = AreaSummmaryheaders.IndexOf("UniqueName");
-            int pierIndex = AreaSummmaryheaders.IndexOf("Pier");
+            int storyIndex = AreaSummaryHeadersList.IndexOf("Story");
+            int sectPropCol = AreaSummaryHeadersList.IndexOf("SectProp");
+            int nameIndex = AreaSummaryHeadersList.IndexOf("UniqueName");
+            int pierIndex = AreaSummaryHeadersList.IndexOf("Pier");
             int matCol = AreaSecHeadersList.IndexOf("Material");
             int tCol = AreaSecHeadersList.IndexOf("TotalThick");
             int typeCol = AreaSecHeadersList.IndexOf("Type");
@@ -1513,21 +1513,21 @@ namespace BrisaRex.ETABS
                 string type = "";
                 string systemPlane = "";
                 string pierLabel = "";
-                double sa = 0;
-                bool g = false;
-                int tCount = 0;
+                double localAngle = 0;
+                bool advancedAxes = false;
+                int numberPoints = 0;
                 string[] points = null;
                 int numberEdges = 0;
                 int offsetType = 0;
-                int[] cardiCurveEdges = null;
-                double[] edgeValues = null;
-                int[] edgeIndices = null;
+                int[] curveTypes = null;
+                double[] tensions = null;
+                int[] numberCurvePoints = null;
                 double[] wx = null;
                 double[] wy = null;
                 double[] wz = null;
                 double[] offsets = null;
                 //Get Basic Info
-                for (int j = 0; j < AreaSummmaryheaders.Count; j++)
+                for (int j = 0; j < AreaSummaryHeadersList.Count; j++)
                 {
                     AreaSummaryDataHeader[i * AreaSummaryfieldCount + j] = AreaSummaryDataHeader[i * AreaSummaryfieldCount + j] ?? "";
                 }
@@ -1546,17 +1546,17 @@ namespace BrisaRex.ETABS
                     }
                 }
 
-                SAPModel.AreaObj.GetLocalAxes(areaName, ref sa, ref g);
-                SAPModel.AreaObj.GetPoints(areaName, ref tCount, ref points);
+                SAPModel.AreaObj.GetLocalAxes(areaName, ref localAngle, ref advancedAxes);
+                SAPModel.AreaObj.GetPoints(areaName, ref numberPoints, ref points);
                 SAPModel.AreaObj.GetOffsets3(areaName, ref offsetType, ref offsets);
-                SAPModel.AreaObj.GetCurvedEdges(areaName, ref numberEdges, ref cardiCurveEdges, ref edgeValues, ref edgeIndices, ref wx, ref wy, ref wz);
+                SAPModel.AreaObj.GetCurvedEdges(areaName, ref numberEdges, ref curveTypes, ref tensions, ref numberCurvePoints, ref wx, ref wy, ref wz);
 
                 //Describe edge types
                 string nodes;
                 nodes = "";
-                for (int j = 0; j < cardiCurveEdges.Length; j++)
+                for (int j = 0; j < curveTypes.Length; j++)
                 {
-                    switch (cardiCurveEdges[j])
+                    switch (curveTypes[j])
                     {
                         case 0:
                             nodes += "Line";
@@ -1574,12 +1574,12 @@ namespace BrisaRex.ETABS
                             nodes += "Spline Curve";
                             break;
                     }
-                    if (j != cardiCurveEdges.Length - 1) { nodes += ";"; }
+                    if (j != curveTypes.Length - 1) { nodes += ";"; }
                 }
                 //Get insertion point
                 systemPlane = AreaAddLocAxDataHeader[i * areaAddLocAxFieldCount + systemPlanCol];
                 bool isPier = AreaSummaryDataHeader[i * AreaSummaryfieldCount + 3] != "None";
-                string shelType = isPier ? AreaSummaryDataHeader[i * AreaSummaryfieldCount + 3] : "Opening";
+                string shellType = isPier ? AreaSummaryDataHeader[i * AreaSummaryfieldCount + 3] : "Opening";
                 //Wall and Slab Section
                 if (type.Contains("Slab"))
                 {
@@ -1588,7 +1588,7 @@ namespace BrisaRex.ETABS
                     {
                         Model.Slabs.Add(new ShellSection()
                         {
-                            Name = AreaSummaryDataHeader[i * AreaSummaryfieldCount + nameIndex] + "-" + shelType,
+                            Name = AreaSummaryDataHeader[i * AreaSummaryfieldCount + nameIndex] + "-" + shellType,
                             Storey = AreaSummaryDataHeader[i * AreaSummaryfieldCount + storyIndex],
                             Thickness = float.Parse(t),
                             Type = type,
@@ -1606,7 +1606,7 @@ namespace BrisaRex.ETABS
                     {
                         Model.Walls.Add(new WallSection()
                         {
-                            Name = AreaSummaryDataHeader[i * AreaSummaryfieldCount + nameIndex] + "-" + shelType,
+                            Name = AreaSummaryDataHeader[i * AreaSummaryfieldCount + nameIndex] + "-" + shellType,
                             Storey = AreaSummaryDataHeader[i * AreaSummaryfieldCount + storyIndex],
                             Thickness = float.Parse(t),
                             Type = type,
@@ -1631,7 +1631,7 @@ namespace BrisaRex.ETABS
 
             int FrameLineLoadAssfield = FrameLineLoadAssHeaders.Length;
 
-            string coordinatedSystem = "";
+            string coordinateSystem = "";
             string option = "";
             string direction = "";
             string value = "";
@@ -1726,33 +1726,33 @@ namespace BrisaRex.ETABS
                 {
                     case "Local-1":
                         direction = $"{Math.Round(planeAxis1.X, 3)},{Math.Round(planeAxis1.Y, 3)},{Math.Round(planeAxis1.Z, 3)}";
-                        coordinatedSystem = "Local";
+                        coordinateSystem = "Local";
                         break;
                     case "Local-2":
                         planeAxis2 = new((float)(-planeAxis1.X * c + planeAxis1.Z * s), planeAxis1.Y, (float)(-planeAxis1.X * s + planeAxis1.Z * c));
                         direction = $"{Math.Round(planeAxis2.X, 3)},{Math.Round(planeAxis2.Y, 3)},{Math.Round(planeAxis2.Z, 3)}";
-                        coordinatedSystem = "Local";
+                        coordinateSystem = "Local";
                         break;
                     case "Local-3":
                         planeAxis1.Z = 0;
                         planeAxis2 = new((float)(-planeAxis1.X * c + planeAxis1.Y * s), (float)(-planeAxis1.X * s + planeAxis1.Y * c), 0);
                         direction = $"{Math.Round(planeAxis2.X, 3)},{Math.Round(planeAxis2.Y, 3)},{Math.Round(planeAxis2.Z, 3)}";
-                        coordinatedSystem = "Local";
+                        coordinateSystem = "Local";
                         break;
                     case "Gravity Proj":
                     case "Gravity":
                         direction = "0,0,-1";
-                        coordinatedSystem = "Global";
+                        coordinateSystem = "Global";
                         break;
                     case "Global-X Proj":
                     case "Global-X":
                         direction = "1,0,0";
-                        coordinatedSystem = "Global";
+                        coordinateSystem = "Global";
                         break;
                     case "Global-Y Proj":
                     case "Global-Y":
                         direction = "0,1,0";
-                        coordinatedSystem = "Global";
+                        coordinateSystem = "Global";
                         break;
                     default:
                         break;
@@ -1765,7 +1765,7 @@ namespace BrisaRex.ETABS
                     ID = FrameLineLoadAssDataHeader[i * FrameLineLoadAssfield + 13],
                     LoadType = FrameLineLoadAssDataHeader[i * FrameLineLoadAssfield + 4],
                     LoadGroup = FrameLineLoadAssDataHeader[i * FrameLineLoadAssfield + 3],
-                    CoordinateSystem = coordinatedSystem,
+                    CoordinateSystem = coordinateSystem,
                     LoadValue = value,
                     LoadVector = direction,
                     Distance = option,
@@ -1795,7 +1795,7 @@ namespace BrisaRex.ETABS
             int loadIndex = AreaUniLoadAssheaders.IndexOf("Load");
             int guidIndex = AreaUniLoadAssheaders.IndexOf("GUID");
 
-            string CoordinadSystem = "";
+            string coordinateSystem = "";
             string dir = "";
             int numberItems = 0;
             string[] areaNames = null;
@@ -1847,32 +1847,32 @@ namespace BrisaRex.ETABS
                 {
                     case "Local-1":
                         dir = $"{Math.Round(planeAxis1.X, 3)},{Math.Round(planeAxis1.Y, 3)},{Math.Round(planeAxis1.Z, 3)}";
-                        CoordinadSystem = "Local";
+                        coordinateSystem = "Local";
                         break;
                     case "Local-2":
                         planeAxis2 = new((float)(-planeAxis1.X * c + planeAxis1.Z * s), planeAxis1.Y, (float)(-planeAxis1.X * s + planeAxis1.Z * c));
                         dir = $"{Math.Round(planeAxis2.X, 3)},{Math.Round(planeAxis2.Y, 3)},{Math.Round(planeAxis2.Z, 3)}";
-                        CoordinadSystem = "Local";
+                        coordinateSystem = "Local";
                         break;
                     case "Local-3":
                         planeAxis2 = new(planeAxis1.X, (float)(-planeAxis1.Y * c + planeAxis1.Z * s), (float)(-planeAxis1.Y * s + planeAxis1.Z * c));
                         dir = $"{Math.Round(planeAxis2.X, 3)},{Math.Round(planeAxis2.Y, 3)},{Math.Round(planeAxis2.Z, 3)}";
-                        CoordinadSystem = "Local";
+                        coordinateSystem = "Local";
                         break;
                     case "Gravity Proj":
                     case "Gravity":
                         dir = "0,0,-1";
-                        CoordinadSystem = "Global";
+                        coordinateSystem = "Global";
                         break;
                     case "Global-X Proj":
                     case "Global-X":
                         dir = "1,0,0";
-                        CoordinadSystem = "Global";
+                        coordinateSystem = "Global";
                         break;
                     case "Global-Y Proj":
                     case "Global-Y":
                         dir = "0,1,0";
-                        CoordinadSystem = "Global";
+                        coordinateSystem = "Global";
                         break;
                     default:
                         break;
@@ -1887,7 +1887,7 @@ namespace BrisaRex.ETABS
                     LoadGroup = AreaLoadAssDataHeader[i * AreaLoadAssField + loadPatternIndex],
                     IfUniform = true,
                     IfLocalized = false,
-                    CoordinateSystem = CoordinadSystem,
+                    CoordinateSystem = coordinateSystem,
                     LoadValue = float.Parse(AreaLoadAssDataHeader[i * AreaLoadAssField + loadIndex]),
                     LoadVector = dir
                 });
@@ -2002,7 +2002,7 @@ namespace BrisaRex.ETABS
             }
 
             float value = 0;
-            string coordinatedSystem = "";
+            string coordinateSystem = "";
             string direction = "";
             int numberItems = 0;
             string[] frameNames = null;
@@ -2058,30 +2058,30 @@ namespace BrisaRex.ETABS
                 {
                     case "Local-1":
                         direction = $"{Math.Round(planeAxis1.X, 3)},{Math.Round(planeAxis1.Y, 3)},{Math.Round(planeAxis1.Z, 3)}";
-                        coordinatedSystem = "Local";
+                        coordinateSystem = "Local";
                         break;
                     case "Local-2":
                         planeAxis2 = new((float)(-planeAxis1.X * c + planeAxis1.Z * s), planeAxis1.Y, (float)(-planeAxis1.X * s + planeAxis1.Z * c));
                         direction = $"{Math.Round(planeAxis2.X, 3)},{Math.Round(planeAxis2.Y, 3)},{Math.Round(planeAxis2.Z, 3)}";
-                        coordinatedSystem = "Local";
+                        coordinateSystem = "Local";
                         break;
                     case "Local-3":
                         planeAxis1.Z = 0;
                         planeAxis2 = new((float)(-planeAxis1.X * c + planeAxis1.Y * s), (float)(-planeAxis1.X * s + planeAxis1.Y * c), 0);
                         direction = $"{Math.Round(planeAxis2.X, 3)},{Math.Round(planeAxis2.Y, 3)},{Math.Round(planeAxis2.Z, 3)}";
-                        coordinatedSystem = "Local";
+                        coordinateSystem = "Local";
                         break;
                     case "Global-X":
                         direction = "1,0,0";
-                        coordinatedSystem = "Global";
+                        coordinateSystem = "Global";
                         break;
                     case "Global-Y":
                         direction = "0,1,0";
-                        coordinatedSystem = "Global";
+                        coordinateSystem = "Global";
                         break;
                     case "Gravity":
                         direction = "0,0,-1";
-                        coordinatedSystem = "Global";
+                        coordinateSystem = "Global";
                         break;
                     default:
                         break;
@@ -2102,7 +2102,7 @@ namespace BrisaRex.ETABS
                     Member = PointLoadAssDataHeader[i * PointLoadAssfield + 2],
                     LoadType = PointLoadAssDataHeader[i * PointLoadAssfield + 4],
                     LoadGroup = PointLoadAssDataHeader[i * PointLoadAssfield + 3],
-                    CoordinateSystem = coordinatedSystem,
+                    CoordinateSystem = coordinateSystem,
                     LoadValue = value,
                     LoadVector = direction,
                     Distance = float.Parse(PointLoadAssDataHeader[i * PointLoadAssfield + 8]),
@@ -2122,7 +2122,7 @@ namespace BrisaRex.ETABS
             int autoTableVersion = 0;
             string[] headers = null;
             int rowCount = 0;
-            string[] importLogg = null;
+            string[] autoTable = null;
             SAPModel.DatabaseTables.GetTableForDisplayArray("Load Pattern Definitions", ref fieldKeyList, "", ref tableVersion, ref LoadPatternHeaders, ref LoadPatternRecordCount, ref LoadPatternDataHeader);
 
             int LoadPatternField = LoadPatternHeaders.Length;
@@ -2154,28 +2154,28 @@ namespace BrisaRex.ETABS
                 {
                     if (LoadPatternDataHeader[i * LoadPatternField + 2] == "Wind")
                     {
-                        int tCount = 0;
-                        string[] tAbbre = null;
-                        string[] tName = null;
-                        int[] tFlags = null;
-                        string tOption = "";
-                        SAPModel.DatabaseTables.GetAvailableTables(ref tCount, ref tAbbre, ref tName, ref tFlags);
-                        for (int j = 0; j < tCount; j++)
+                        int tableCount = 0;
+                        string[] tableKeys = null;
+                        string[] tableNames = null;
+                        int[] importTypes = null;
+                        string autoTableName = "";
+                        SAPModel.DatabaseTables.GetAvailableTables(ref tableCount, ref tableKeys, ref tableNames, ref importTypes);
+                        for (int j = 0; j < tableCount; j++)
                         {
-                            if (tName[j].Contains("Load Pattern Definitions - Auto Wind - ") && tName[j].Contains("Eurocode"))
+                            if (tableNames[j].Contains("Load Pattern Definitions - Auto Wind - ") && tableNames[j].Contains("Eurocode"))
                             {
-                                tOption = tName[j];
+                                autoTableName = tableNames[j];
                                 break;
                             }
                         }
-                        SAPModel.DatabaseTables.GetTableForDisplayArray(tOption, ref autoFieldKeyList, "", ref autoTableVersion, ref headers, ref rowCount, ref importLogg);
-                        if (importLogg != null && Enumerable.Range(0, rowCount).Any(j => importLogg[j * headers.Length] == LoadPatternDataHeader[i * LoadPatternField]))
+                        SAPModel.DatabaseTables.GetTableForDisplayArray(autoTableName, ref autoFieldKeyList, "", ref autoTableVersion, ref headers, ref rowCount, ref autoTable);
+                        if (autoTable != null && Enumerable.Range(0, rowCount).Any(j => autoTable[j * headers.Length] == LoadPatternDataHeader[i * LoadPatternField]))
                         {
                             int fieldCount = headers.Length;
                             for (int j = 0; j < rowCount; j++)
                             {
                                 ReportStepProgress(j, rowCount);
-                                if (importLogg[j * fieldCount] == LoadPatternDataHeader[i * LoadPatternField])
+                                if (autoTable[j * fieldCount] == LoadPatternDataHeader[i * LoadPatternField])
                                 {
                                     Model.LoadPatterns.Add(new LoadPattern()
                                     {
@@ -2197,11 +2197,11 @@ namespace BrisaRex.ETABS
                     }
                     else if (LoadPatternDataHeader[i * LoadPatternField + 2] == "Seismic")
                     {
-                        int tCount = 0;
-                        string[] tAbbre = null;
-                        string[] tName = null;
-                        int[] tFlags = null;
-                        string tOption = "";
+                        int tableCount = 0;
+                        string[] tableKeys = null;
+                        string[] tableNames = null;
+                        int[] importTypes = null;
+                        string autoTableName = "";
 
                         int eccRatioCol = 0;
                         int countryCol = 0;
@@ -2214,17 +2214,17 @@ namespace BrisaRex.ETABS
                         int betaCol = 0;
                         int qCol = 0;
                         int lambdaCol = 0;
-                        SAPModel.DatabaseTables.GetAvailableTables(ref tCount, ref tAbbre, ref tName, ref tFlags);
-                        for (int j = 0; j < tCount; j++)
+                        SAPModel.DatabaseTables.GetAvailableTables(ref tableCount, ref tableKeys, ref tableNames, ref importTypes);
+                        for (int j = 0; j < tableCount; j++)
                         {
-                            if (tName[j].Contains("Load Pattern Definitions - Auto Seismic - ") && tName[j].Contains("Eurocode"))
+                            if (tableNames[j].Contains("Load Pattern Definitions - Auto Seismic - ") && tableNames[j].Contains("Eurocode"))
                             {
-                                tOption = tName[j];
+                                autoTableName = tableNames[j];
                                 break;
                             }
                         }
-                        SAPModel.DatabaseTables.GetTableForDisplayArray(tOption, ref autoFieldKeyList, "", ref autoTableVersion, ref headers, ref rowCount, ref importLogg);
-                        if (importLogg != null && Enumerable.Range(0, rowCount).Any(j => importLogg[j * headers.Length] == LoadPatternDataHeader[i * LoadPatternField]))
+                        SAPModel.DatabaseTables.GetTableForDisplayArray(autoTableName, ref autoFieldKeyList, "", ref autoTableVersion, ref headers, ref rowCount, ref autoTable);
+                        if (autoTable != null && Enumerable.Range(0, rowCount).Any(j => autoTable[j * headers.Length] == LoadPatternDataHeader[i * LoadPatternField]))
                         {
                             int fieldCount = headers.Length;
                             for (int j = 0; j < fieldCount; j++)
@@ -2244,40 +2244,40 @@ namespace BrisaRex.ETABS
                             for (int j = 0; j < rowCount; j++)
                             {
                                 ReportStepProgress(j, rowCount);
-                                if (importLogg[j * fieldCount + eccRatioCol] == null)
-                                    importLogg[j * fieldCount + eccRatioCol] = "0";
+                                if (autoTable[j * fieldCount + eccRatioCol] == null)
+                                    autoTable[j * fieldCount + eccRatioCol] = "0";
 
-                                if (importLogg[j * fieldCount + countryCol] == null)
-                                    importLogg[j * fieldCount + countryCol] = "";
+                                if (autoTable[j * fieldCount + countryCol] == null)
+                                    autoTable[j * fieldCount + countryCol] = "";
 
-                                if (importLogg[j * fieldCount + agCol] == null)
-                                    importLogg[j * fieldCount + agCol] = "0";
+                                if (autoTable[j * fieldCount + agCol] == null)
+                                    autoTable[j * fieldCount + agCol] = "0";
 
-                                if (importLogg[j * fieldCount + groundTypeCol] == null)
-                                    importLogg[j * fieldCount + groundTypeCol] = "";
+                                if (autoTable[j * fieldCount + groundTypeCol] == null)
+                                    autoTable[j * fieldCount + groundTypeCol] = "";
 
-                                if (importLogg[j * fieldCount + sCol] == null)
-                                    importLogg[j * fieldCount + sCol] = "0";
+                                if (autoTable[j * fieldCount + sCol] == null)
+                                    autoTable[j * fieldCount + sCol] = "0";
 
-                                if (importLogg[j * fieldCount + tbCol] == null)
-                                    importLogg[j * fieldCount + tbCol] = "0";
+                                if (autoTable[j * fieldCount + tbCol] == null)
+                                    autoTable[j * fieldCount + tbCol] = "0";
 
-                                if (importLogg[j * fieldCount + tcCol] == null)
-                                    importLogg[j * fieldCount + tcCol] = "0";
+                                if (autoTable[j * fieldCount + tcCol] == null)
+                                    autoTable[j * fieldCount + tcCol] = "0";
 
-                                if (importLogg[j * fieldCount + tdCol] == null)
-                                    importLogg[j * fieldCount + tdCol] = "0";
+                                if (autoTable[j * fieldCount + tdCol] == null)
+                                    autoTable[j * fieldCount + tdCol] = "0";
 
-                                if (importLogg[j * fieldCount + betaCol] == null)
-                                    importLogg[j * fieldCount + betaCol] = "0";
+                                if (autoTable[j * fieldCount + betaCol] == null)
+                                    autoTable[j * fieldCount + betaCol] = "0";
 
-                                if (importLogg[j * fieldCount + qCol] == null)
-                                    importLogg[j * fieldCount + qCol] = "0";
+                                if (autoTable[j * fieldCount + qCol] == null)
+                                    autoTable[j * fieldCount + qCol] = "0";
 
-                                if (importLogg[j * fieldCount + lambdaCol] == null)
-                                    importLogg[j * fieldCount + lambdaCol] = "0";
+                                if (autoTable[j * fieldCount + lambdaCol] == null)
+                                    autoTable[j * fieldCount + lambdaCol] = "0";
 
-                                if (importLogg[j * fieldCount] == LoadPatternDataHeader[i * LoadPatternField])
+                                if (autoTable[j * fieldCount] == LoadPatternDataHeader[i * LoadPatternField])
                                 {
                                     Model.LoadPatterns.Add(new LoadPattern()
                                     {
@@ -2317,31 +2317,31 @@ namespace BrisaRex.ETABS
             int auto = 0;
             string[] summaryFieldKeyList = null;
             int summaryTableVersion = 0;
-            string[] header1 = null;
+            string[] summaryHeaders = null;
             int count = 0;
             string[] table = null;
             string[] detailFieldKeyList = null;
             int detailTableVersion = 0;
-            string[] header2 = null;
+            string[] detailHeaders = null;
             int detailCount = 0;
-            string[] temp = null;
+            string[] detailTable = null;
             string[] spectrumFieldKeyList = null;
             int spectrumTableVersion = 0;
             string[] spectrumHeaders = null;
             int spectrumCount = 0;
             string[] spectrumTable = null;
-            int count1;
+            int groupCount;
             string actiontype = "";
             string loadGroupName = "";
             string loadType = "";
             string multiplier = "";
             int scaleIndex = 0;
             int targetIndex = 0;
-            int name1 = 0;
-            int loadType1 = 0;
+            int loadNameIndex = 0;
+            int loadTypeIndex = 0;
             string tableName = "";
-            SAPModel.DatabaseTables.GetTableForDisplayArray("Load Case Definitions - Summary", ref summaryFieldKeyList, "", ref summaryTableVersion, ref header1, ref count, ref table);
-            int num = header1.Length;
+            SAPModel.DatabaseTables.GetTableForDisplayArray("Load Case Definitions - Summary", ref summaryFieldKeyList, "", ref summaryTableVersion, ref summaryHeaders, ref count, ref table);
+            int num = summaryHeaders.Length;
             for (int i = 0; i < count; i++)
             {
                 multiplier = "";
@@ -2419,96 +2419,96 @@ namespace BrisaRex.ETABS
                     {
                         tableName = table[i * num + 1];
                     }
-                    SAPModel.DatabaseTables.GetTableForDisplayArray("Load Case Definitions - " + tableName, ref detailFieldKeyList, "", ref detailTableVersion, ref header2, ref detailCount, ref temp);
-                    int fieldCount = header2.Length;
+                    SAPModel.DatabaseTables.GetTableForDisplayArray("Load Case Definitions - " + tableName, ref detailFieldKeyList, "", ref detailTableVersion, ref detailHeaders, ref detailCount, ref detailTable);
+                    int fieldCount = detailHeaders.Length;
                     targetIndex = 0;
                     for (int j = 0; j < fieldCount; j++)
                     {
-                        if (header2[j] == "LoadSF")
+                        if (detailHeaders[j] == "LoadSF")
                         {
                             scaleIndex = j;
                         }
-                        if (header2[j] == "TransAccSF")
+                        if (detailHeaders[j] == "TransAccSF")
                         {
                             targetIndex = j;
                         }
-                        if (header2[j] == "LoadName")
+                        if (detailHeaders[j] == "LoadName")
                         {
-                            name1 = j;
+                            loadNameIndex = j;
                         }
-                        if (header2[j] == "LoadType")
+                        if (detailHeaders[j] == "LoadType")
                         {
-                            loadType1 = j;
+                            loadTypeIndex = j;
                         }
                     }
-                    for (int temp5 = 0; temp5 < detailCount; temp5++)
+                    for (int row = 0; row < detailCount; row++)
                     {
-                        ReportStepProgress(temp5, detailCount);
+                        ReportStepProgress(row, detailCount);
 
-                        if (temp[temp5 * fieldCount] == null)
-                            temp[temp5 * fieldCount] = "";
-                        if (temp[temp5 * fieldCount + loadType1] == null)
-                            temp[temp5 * fieldCount + loadType1] = "";
-                        if (temp[temp5 * fieldCount + name1] == null)
-                            temp[temp5 * fieldCount + name1] = "";
-                        if (temp[temp5 * fieldCount + scaleIndex] == null)
-                            temp[temp5 * fieldCount + scaleIndex] = "0";
-                        if (temp[temp5 * fieldCount + targetIndex] == null)
-                            temp[temp5 * fieldCount + targetIndex] = "0";
+                        if (detailTable[row * fieldCount] == null)
+                            detailTable[row * fieldCount] = "";
+                        if (detailTable[row * fieldCount + loadTypeIndex] == null)
+                            detailTable[row * fieldCount + loadTypeIndex] = "";
+                        if (detailTable[row * fieldCount + loadNameIndex] == null)
+                            detailTable[row * fieldCount + loadNameIndex] = "";
+                        if (detailTable[row * fieldCount + scaleIndex] == null)
+                            detailTable[row * fieldCount + scaleIndex] = "0";
+                        if (detailTable[row * fieldCount + targetIndex] == null)
+                            detailTable[row * fieldCount + targetIndex] = "0";
 
-                        if (temp[temp5 * fieldCount] == table[i * num])
+                        if (detailTable[row * fieldCount] == table[i * num])
                         {
-                            switch (temp[temp5 * fieldCount + loadType1])
+                            switch (detailTable[row * fieldCount + loadTypeIndex])
                             {
                                 case "Mode":
                                     loadType = "Mode";
-                                    multiplier = temp[temp5 * fieldCount + scaleIndex];
+                                    multiplier = detailTable[row * fieldCount + scaleIndex];
                                     break;
                                 case "Load":
                                     loadType = "Load Pattern";
-                                    multiplier = temp[temp5 * fieldCount + scaleIndex];
+                                    multiplier = detailTable[row * fieldCount + scaleIndex];
                                     break;
                                 case "Accel":
                                     loadType = "Acceleration";
-                                    multiplier = temp[temp5 * fieldCount + targetIndex];
+                                    multiplier = detailTable[row * fieldCount + targetIndex];
                                     break;
                                 default:
                                     break;
                             }
-                            loadGroupName = temp[temp5 * fieldCount + name1];
-                            for (int j = temp5 + 1; j <= detailCount - 1; j++)
+                            loadGroupName = detailTable[row * fieldCount + loadNameIndex];
+                            for (int j = row + 1; j <= detailCount - 1; j++)
                             {
-                                if (temp[j * fieldCount] == null)
-                                    temp[j * fieldCount] = "";
-                                if (temp[j * fieldCount + loadType1] == null)
-                                    temp[j * fieldCount + loadType1] = "";
-                                if (temp[j * fieldCount + name1] == null)
-                                    temp[j * fieldCount + name1] = "";
-                                if (temp[j * fieldCount + scaleIndex] == null)
-                                    temp[j * fieldCount + scaleIndex] = "0";
-                                if (temp[j * fieldCount + targetIndex] == null)
-                                    temp[j * fieldCount + targetIndex] = "0";
+                                if (detailTable[j * fieldCount] == null)
+                                    detailTable[j * fieldCount] = "";
+                                if (detailTable[j * fieldCount + loadTypeIndex] == null)
+                                    detailTable[j * fieldCount + loadTypeIndex] = "";
+                                if (detailTable[j * fieldCount + loadNameIndex] == null)
+                                    detailTable[j * fieldCount + loadNameIndex] = "";
+                                if (detailTable[j * fieldCount + scaleIndex] == null)
+                                    detailTable[j * fieldCount + scaleIndex] = "0";
+                                if (detailTable[j * fieldCount + targetIndex] == null)
+                                    detailTable[j * fieldCount + targetIndex] = "0";
 
-                                if (temp[temp5 * fieldCount] == temp[j * fieldCount])
+                                if (detailTable[row * fieldCount] == detailTable[j * fieldCount])
                                 {
-                                    switch (temp[j * fieldCount + loadType1])
+                                    switch (detailTable[j * fieldCount + loadTypeIndex])
                                     {
                                         case "Mode":
                                             loadType = loadType + ";" + "Mode";
-                                            multiplier = multiplier + ";" + temp[j * fieldCount + scaleIndex];
+                                            multiplier = multiplier + ";" + detailTable[j * fieldCount + scaleIndex];
                                             break;
                                         case "Load":
                                             loadType = loadType + ";" + "Load Pattern";
-                                            multiplier = multiplier + ";" + temp[j * fieldCount + scaleIndex];
+                                            multiplier = multiplier + ";" + detailTable[j * fieldCount + scaleIndex];
                                             break;
                                         case "Accel":
                                             loadType = loadType + ";" + "Acceleration";
-                                            multiplier = multiplier + ";" + temp[j * fieldCount + targetIndex];
+                                            multiplier = multiplier + ";" + detailTable[j * fieldCount + targetIndex];
                                             break;
                                         default:
                                             break;
                                     }
-                                    loadGroupName = loadGroupName + ";" + temp[j * fieldCount + name1];
+                                    loadGroupName = loadGroupName + ";" + detailTable[j * fieldCount + loadNameIndex];
                                 }
                                 else { break; }
                             }
@@ -2531,7 +2531,7 @@ namespace BrisaRex.ETABS
                     string[] tableKeys = null;
                     string[] tableNames = null;
                     int[] importTypes = null;
-                    string name2 = "";
+                    string spectrumFunctionName = "";
                     string directName = "";
                     SAPModel.DatabaseTables.GetTableForDisplayArray("Load Case Definitions - Response Spectrum", ref spectrumFieldKeyList, "", ref spectrumTableVersion, ref spectrumHeaders, ref spectrumCount, ref spectrumTable);
                     int spectrumCol = spectrumHeaders.Length;
@@ -2543,22 +2543,22 @@ namespace BrisaRex.ETABS
                         }
                         if (spectrumHeaders[j] == "LoadName")
                         {
-                            name1 = j;
+                            loadNameIndex = j;
                         }
                     }
                     int k = 0;
                     while (k < spectrumCount)
                     {
                         ReportStepProgress(k, spectrumCount);
-                        count1 = 1;
+                        groupCount = 1;
                         if (spectrumTable[k * spectrumCol] == null)
                             spectrumTable[k * spectrumCol] = "";
                         if (spectrumTable[k * spectrumCol + 3] == null)
                             spectrumTable[k * spectrumCol + 3] = "";
                         if (spectrumTable[k * spectrumCol + 11] == null)
                             spectrumTable[k * spectrumCol + 11] = "0.05";
-                        if (spectrumTable[k * spectrumCol + name1] == null)
-                            spectrumTable[k * spectrumCol + name1] = "";
+                        if (spectrumTable[k * spectrumCol + loadNameIndex] == null)
+                            spectrumTable[k * spectrumCol + loadNameIndex] = "";
                         if (spectrumTable[k * spectrumCol + targetIndex] == null)
                             spectrumTable[k * spectrumCol + targetIndex] = "";
 
@@ -2568,24 +2568,24 @@ namespace BrisaRex.ETABS
                             float.Parse(spectrumTable[k * spectrumCol + 11]);
                             loadType = "Acceleration";
                             multiplier = spectrumTable[k * spectrumCol + targetIndex];
-                            loadGroupName = spectrumTable[k * spectrumCol + name1];
+                            loadGroupName = spectrumTable[k * spectrumCol + loadNameIndex];
                             for (int j = k + 1; j <= spectrumCount - 1; j++)
                             {
                                 if (spectrumTable[j * spectrumCol] == null)
                                     spectrumTable[j * spectrumCol] = "";
-                                if (spectrumTable[j * spectrumCol + name1] == null)
-                                    spectrumTable[j * spectrumCol + name1] = "0";
+                                if (spectrumTable[j * spectrumCol + loadNameIndex] == null)
+                                    spectrumTable[j * spectrumCol + loadNameIndex] = "0";
                                 if (spectrumTable[j * spectrumCol + targetIndex] == null)
                                     spectrumTable[j * spectrumCol + targetIndex] = "0";
 
                                 if (spectrumTable[k * spectrumCol] != spectrumTable[j * spectrumCol]) { break; }
                                 loadType = loadType + ";" + "Acceleration";
                                 multiplier = multiplier + ";" + spectrumTable[j * spectrumCol + targetIndex];
-                                loadGroupName = loadGroupName + ";" + spectrumTable[j * spectrumCol + name1];
-                                count1++;
+                                loadGroupName = loadGroupName + ";" + spectrumTable[j * spectrumCol + loadNameIndex];
+                                groupCount++;
                             }
                         }
-                        k += count1;
+                        k += groupCount;
                     }
                     bool hasExisted = false;
                     bool isProcessed = true;
@@ -2596,14 +2596,14 @@ namespace BrisaRex.ETABS
                     {
                         if (tableNames[j].Contains("Functions - Response Spectrum - ") && tableNames[j].Contains("Eurocode"))
                         {
-                            name2 = tableNames[j].Substring(tableNames[j].IndexOf('-') + 22);
+                            spectrumFunctionName = tableNames[j].Substring(tableNames[j].IndexOf('-') + 22);
                             hasExisted = true;
                             break;
                         }
                     }
                     if (hasExisted)
                     {
-                        SAPModel.DatabaseTables.GetTableForDisplayArray("Functions - Response Spectrum - " + name2, ref spectrumFieldKeyList, "", ref spectrumTableVersion, ref spectrumHeaders, ref spectrumCount, ref spectrumTable);
+                        SAPModel.DatabaseTables.GetTableForDisplayArray("Functions - Response Spectrum - " + spectrumFunctionName, ref spectrumFieldKeyList, "", ref spectrumTableVersion, ref spectrumHeaders, ref spectrumCount, ref spectrumTable);
                         spectrumCol = spectrumHeaders.Length;
                         for (int j = 0; j < spectrumCount; j++)
                         {
@@ -2661,37 +2661,37 @@ namespace BrisaRex.ETABS
                 }
                 else if (table[i * num + 1] == "Hyperstatic")
                 {
-                    SAPModel.DatabaseTables.GetTableForDisplayArray("Load Case Definitions - Hyperstatic", ref detailFieldKeyList, "", ref detailTableVersion, ref header2, ref detailCount, ref temp);
-                    int hyperCol = header2.Length;
+                    SAPModel.DatabaseTables.GetTableForDisplayArray("Load Case Definitions - Hyperstatic", ref detailFieldKeyList, "", ref detailTableVersion, ref detailHeaders, ref detailCount, ref detailTable);
+                    int hyperCol = detailHeaders.Length;
 
                     for (int j = 0; j < hyperCol; j++)
                     {
-                        if (header2[j] == "RelativeSF")
+                        if (detailHeaders[j] == "RelativeSF")
                         {
                             scaleIndex = j;
                         }
-                        if (header2[j] == "BaseCase")
+                        if (detailHeaders[j] == "BaseCase")
                         {
-                            name1 = j;
+                            loadNameIndex = j;
                         }
                     }
                     for (int j = 0; j < detailCount; j++)
                     {
                         ReportStepProgress(j, detailCount);
-                        if (temp[j * hyperCol] == null)
-                            temp[j * hyperCol] = "";
-                        if (temp[j * hyperCol + loadType1] == null)
-                            temp[j * hyperCol + loadType1] = "";
-                        if (temp[j * hyperCol + name1] == null)
-                            temp[j * hyperCol + name1] = "";
-                        if (temp[j * hyperCol + scaleIndex] == null)
-                            temp[j * hyperCol + scaleIndex] = "0";
+                        if (detailTable[j * hyperCol] == null)
+                            detailTable[j * hyperCol] = "";
+                        if (detailTable[j * hyperCol + loadTypeIndex] == null)
+                            detailTable[j * hyperCol + loadTypeIndex] = "";
+                        if (detailTable[j * hyperCol + loadNameIndex] == null)
+                            detailTable[j * hyperCol + loadNameIndex] = "";
+                        if (detailTable[j * hyperCol + scaleIndex] == null)
+                            detailTable[j * hyperCol + scaleIndex] = "0";
 
-                        if (temp[j * hyperCol] == table[i * num])
+                        if (detailTable[j * hyperCol] == table[i * num])
                         {
                             loadType = "Load Pattern";
-                            loadGroupName = temp[j * hyperCol + name1];
-                            multiplier = temp[j * hyperCol + scaleIndex];
+                            loadGroupName = detailTable[j * hyperCol + loadNameIndex];
+                            multiplier = detailTable[j * hyperCol + scaleIndex];
                             Model.LoadCases.Add(new LoadCaseModel()
                             {
                                 Name = table[i * num],
@@ -2719,30 +2719,30 @@ namespace BrisaRex.ETABS
 
         protected override void ExportLoadCombination()
         {
-            int count = 0;
-            string[] countN = null;
-            int count1 = 0;
-            eCNameType[] countN1 = null;
-            string[] name = null;
-            double[] SF = null;
+            int comboCount = 0;
+            string[] comboNames = null;
+            int numberItems = 0;
+            eCNameType[] caseTypes = null;
+            string[] caseNames = null;
+            double[] scaleFactors = null;
             int type = 0;
             string combType = null;
-            SAPModel.RespCombo.GetNameList(ref count, ref countN);
+            SAPModel.RespCombo.GetNameList(ref comboCount, ref comboNames);
             string[] fieldKeyList = null;
             int tableVersion = 0;
-            string[] header = null;
-            int count2 = 0;
+            string[] headers = null;
+            int numberRecords = 0;
             string[] table = null;
-            SAPModel.DatabaseTables.GetTableForDisplayArray("Load Combination Definitions", ref fieldKeyList, "", ref tableVersion, ref header, ref count2, ref table);
-            int temp1 = header.Length;
-            for (int i = 0; i < count; i++)
+            SAPModel.DatabaseTables.GetTableForDisplayArray("Load Combination Definitions", ref fieldKeyList, "", ref tableVersion, ref headers, ref numberRecords, ref table);
+            int fieldCount = headers.Length;
+            for (int i = 0; i < comboCount; i++)
             {
-                ReportStepProgress(i, count2);
+                ReportStepProgress(i, numberRecords);
                 string addType = "";
                 string loadCaseName = "";
                 string loadFactor = "";
-                int retGetCaseList = SAPModel.RespCombo.GetCaseList(countN[i], ref count1, ref countN1, ref name, ref SF);
-                if (SAPModel.RespCombo.GetTypeCombo(countN[i], ref type) == 0)
+                int retGetCaseList = SAPModel.RespCombo.GetCaseList(comboNames[i], ref numberItems, ref caseTypes, ref caseNames, ref scaleFactors);
+                if (SAPModel.RespCombo.GetTypeCombo(comboNames[i], ref type) == 0)
                 {
                     switch (type)
                     {
@@ -2766,35 +2766,35 @@ namespace BrisaRex.ETABS
                     }
                 }
 
-                for (int j = 0; j < count2; j++)
+                for (int j = 0; j < numberRecords; j++)
                 {
-                    if (table[j * temp1] == countN[i] && table[j * temp1 + 5] != null)
+                    if (table[j * fieldCount] == comboNames[i] && table[j * fieldCount + 5] != null)
                     {                        
-                        addType = table[j * temp1 + 5];
+                        addType = table[j * fieldCount + 5];
                         break;
                     }
                 }
                 if (retGetCaseList == 0)
                 {
-                    for (int j = 0; j < name.Length; j++)
+                    for (int j = 0; j < caseNames.Length; j++)
                     {
                         if (j == 0)
                         {
-                            loadCaseName += name[j];
+                            loadCaseName += caseNames[j];
 
-                            loadFactor += SF[j].ToString();
+                            loadFactor += scaleFactors[j].ToString();
                         }
                         else
                         {
-                            loadCaseName = loadCaseName + ";" + name[j];
+                            loadCaseName = loadCaseName + ";" + caseNames[j];
 
-                            loadFactor = loadFactor + ";" + SF[j].ToString();
+                            loadFactor = loadFactor + ";" + scaleFactors[j].ToString();
                         }
                     }
                 }
                 Model.LoadCombinations.Add(new LoadCombination()
                 {
-                    Name = countN[i],
+                    Name = comboNames[i],
                     ID = addType,
                     CombinationType = combType,
                     LoadCase = loadCaseName,
@@ -2928,25 +2928,25 @@ namespace BrisaRex.ETABS
         }                
         protected override void ExportFrameResult()
         {
+            string[] fieldKeyList = null;
+            int tableVersion = 0;
             string[] headers = null;
-            int count = 0;
-            string[] names = null;
             int numberRecords = 0;
             string[] table = null;
-            int count1 = 0;
-            string[] countN = null;
-            string[] r = Options.SelectedFrameResultLoadCases.Count > 0 ? Options.SelectedFrameResultLoadCases.ToArray() : null;
+            int comboCount = 0;
+            string[] comboNames = null;
+            string[] selectedLoadCases = Options.SelectedFrameResultLoadCases.Count > 0 ? Options.SelectedFrameResultLoadCases.ToArray() : null;
             
-            SAPModel.RespCombo.GetNameList(ref count1, ref countN);
-            if (countN == null) { return; }
-            string[] t = Options.SelectedFrameResultLoadCombinations.Count > 0 ? Options.SelectedFrameResultLoadCombinations.ToArray() : Array.Empty<string>();
+            SAPModel.RespCombo.GetNameList(ref comboCount, ref comboNames);
+            if (comboNames == null) { return; }
+            string[] selectedLoadCombinations = Options.SelectedFrameResultLoadCombinations.Count > 0 ? Options.SelectedFrameResultLoadCombinations.ToArray() : Array.Empty<string>();
 
-            SAPModel.DatabaseTables.SetLoadCasesSelectedForDisplay(ref r);
-            SAPModel.DatabaseTables.SetLoadCombinationsSelectedForDisplay(ref t);
+            SAPModel.DatabaseTables.SetLoadCasesSelectedForDisplay(ref selectedLoadCases);
+            SAPModel.DatabaseTables.SetLoadCombinationsSelectedForDisplay(ref selectedLoadCombinations);
             // Add Column Section Force Result
-            if (SAPModel.DatabaseTables.GetTableForDisplayArray("Element Forces - Columns", ref headers, "", ref count, ref names, ref numberRecords, ref table) == 0 && Options.ExportFrameResultColumns)
+            if (SAPModel.DatabaseTables.GetTableForDisplayArray("Element Forces - Columns", ref fieldKeyList, "", ref tableVersion, ref headers, ref numberRecords, ref table) == 0 && Options.ExportFrameResultColumns)
             {
-                int fieldCount = names.Length;
+                int fieldCount = headers.Length;
                 FrameResult frameResults = new();
                 frameResults.Values = new();
                 string frameId = "";
@@ -2978,9 +2978,9 @@ namespace BrisaRex.ETABS
             }
 
             // Add Beam Section Force Result
-            if (SAPModel.DatabaseTables.GetTableForDisplayArray("Element Forces - Beams", ref headers, "", ref count, ref names, ref numberRecords, ref table) == 0 && Options.ExportFrameResultBeams)
+            if (SAPModel.DatabaseTables.GetTableForDisplayArray("Element Forces - Beams", ref fieldKeyList, "", ref tableVersion, ref headers, ref numberRecords, ref table) == 0 && Options.ExportFrameResultBeams)
             {
-                int fieldCount = names.Length;
+                int fieldCount = headers.Length;
                 FrameResult frameResults = new();
                 frameResults.Values = new();
                 string frameId = "";
@@ -3031,7 +3031,7 @@ namespace BrisaRex.ETABS
             float momentMajorMax = 0, momentMajorMin = 0, momentMajorStart = 0, momentMajorMiddle = 0, momentMajorEnd = 0;
             float momentMinorMax = 0, momentMinorMin = 0, momentMinorStart = 0, momentMinorMiddle = 0, momentMinorEnd = 0;
 
-            string casen = "";
+            string loadCombination = "";
             string[] loadCases = null;
             int comboCount = 0;
             string[] comboNames = null;
@@ -3041,17 +3041,17 @@ namespace BrisaRex.ETABS
             SAPModel.AreaObj.GetLabelNameList(ref count, ref areaNames, ref areaLabels, ref areaStories);
             for (int i = 0; i < count; i++)
             {
-                string pierN = "";
-                string spo = "";
+                string pierName = "";
+                string spandrelName = "";
                 string pierLabel = "";
-                string pierMen = "";
-                SAPModel.AreaObj.GetPier(areaNames[i], ref pierN);
-                SAPModel.AreaObj.GetSpandrel(areaNames[i], ref spo);
-                if (pierN != "None") { pierLabel = pierN; pierMen = "Piers"; }
-                else { pierLabel = spo; pierMen = "Spandrels"; }
+                string pierOrSpandrel = "";
+                SAPModel.AreaObj.GetPier(areaNames[i], ref pierName);
+                SAPModel.AreaObj.GetSpandrel(areaNames[i], ref spandrelName);
+                if (pierName != "None") { pierLabel = pierName; pierOrSpandrel = "Piers"; }
+                else { pierLabel = spandrelName; pierOrSpandrel = "Spandrels"; }
                 if (pierLabel != "None")
                 {
-                    SAPModel.DatabaseTables.GetTableForDisplayArray("Design Forces - " + pierMen, ref fieldKeyList, "", ref tableVersion, ref headers, ref numberRecords, ref table);
+                    SAPModel.DatabaseTables.GetTableForDisplayArray("Design Forces - " + pierOrSpandrel, ref fieldKeyList, "", ref tableVersion, ref headers, ref numberRecords, ref table);
                     fieldCount = headers.Length;
                     int j = 0;
                     while (j < numberRecords)
@@ -3129,7 +3129,7 @@ namespace BrisaRex.ETABS
                                 momentMinorStart += float.Parse(table[(k + 1) * fieldCount + 8]);
                                 momentMinorMiddle += mean8;
                                 momentMinorEnd += float.Parse(table[k * fieldCount + 8]);
-                                casen = table[k * fieldCount + 2];
+                                loadCombination = table[k * fieldCount + 2];
                                 if (k != j) { step = step + 2; }
                             }
                             Model.ShellResults.Add(new ShellResult()
@@ -3138,7 +3138,7 @@ namespace BrisaRex.ETABS
                                 ID = "SurfaceResultFor" + areaNames[i],
                                 Member = areaNames[i],
                                 PierLabel = "",
-                                LoadCombination = casen,
+                                LoadCombination = loadCombination,
                                 AxialTop = axialTop,
                                 AxialBottom = axialBottom,
                                 TorsionTop = torsionTop,
@@ -3172,18 +3172,18 @@ namespace BrisaRex.ETABS
         }
         protected override void ExportCenterMassRigidity()
         {
+            string[] fieldKeyList = null;
+            int tableVersion = 0;
             string[] headers = null;
-            int fieldCount = 0;
-            string[] names = null;
             string[] table = null;
             int numberRecords = 0;
-            SAPModel.DatabaseTables.GetTableForDisplayArray("Centers Of Mass And Rigidity", ref headers, "", ref fieldCount, ref names, ref numberRecords, ref table);
+            SAPModel.DatabaseTables.GetTableForDisplayArray("Centers Of Mass And Rigidity", ref fieldKeyList, "", ref tableVersion, ref headers, ref numberRecords, ref table);
             Model.CenterOfMassRigidity.Clear();
             CenterMassRigidity centerMassRigidity = new CenterMassRigidity();
             for (int i = 0; i < numberRecords; i++)
             {
                 ReportStepProgress(i, numberRecords);
-                var startindex = i * names.Count();
+                var startindex = i * headers.Count();
                 string Get(int j)
                 {
                     return table[startindex + j];
@@ -3214,16 +3214,16 @@ namespace BrisaRex.ETABS
         }
         protected override void ExportStoryStiffness()
         {
+            string[] fieldKeyList = null;
+            int tableVersion = 0;
             string[] headers = null;
-            int fieldCount = 0;
-            string[] names = null;
             int numberRecords = 0;
-            string[] TableData = null;
-            SAPModel.DatabaseTables.GetTableForDisplayArray("Story Stiffness", ref headers, "", ref fieldCount, ref names, ref numberRecords, ref TableData);
-            int FieldCount = names.Count();
+            string[] tableData = null;
+            SAPModel.DatabaseTables.GetTableForDisplayArray("Story Stiffness", ref fieldKeyList, "", ref tableVersion, ref headers, ref numberRecords, ref tableData);
+            int fieldCount = headers.Count();
             Model.AllStoryStiffness.Clear();
             StoryStiffness storyStiffness = new StoryStiffness();
-            var headersByName = names.ToList();
+            var headersByName = headers.ToList();
             int Storyidx = headersByName.IndexOf("Story");
             int OutputCaseidx = headersByName.IndexOf("OutputCase");
             int CaseTypeidx = headersByName.IndexOf("CaseType");
@@ -3237,10 +3237,10 @@ namespace BrisaRex.ETABS
             for (int i = 0; i < numberRecords; i++)
             {
                 ReportStepProgress(i, numberRecords);
-                var startindex = i * FieldCount;
+                var startindex = i * fieldCount;
                 string GetValue(int j)
                 {
-                    return TableData[startindex + j];
+                    return tableData[startindex + j];
                 }
                 float GetFloat(int j)
                 {
@@ -3292,32 +3292,32 @@ namespace BrisaRex.ETABS
             if (designCode == "IS 456:2000") { designCode = "IS 456-2000"; }
             if (Options.ExportDesignBeams)
             {
-                string[] assDataHeaders = null;
-                SAPModel.DatabaseTables.GetTableForDisplayArray("Concrete Beam Design Summary - " + designCode, ref fieldKeyList, "", ref tableVersion, ref headers, ref numberRecords, ref assDataHeaders);
+                string[] tableData = null;
+                SAPModel.DatabaseTables.GetTableForDisplayArray("Concrete Beam Design Summary - " + designCode, ref fieldKeyList, "", ref tableVersion, ref headers, ref numberRecords, ref tableData);
                 SAPModel.DatabaseTables.GetTableForDisplayArray("Frame Section Property Definitions - Concrete Beam Reinforcing", ref reinfFieldKeyList, "", ref reinfTableVersion, ref reinfHeaders, ref reinfRecords, ref reinfData);
 
-                int assCol = headers.Length;
+                int fieldCount = headers.Length;
                 int mainCol = reinfHeaders.Length;
-                List<string> assHeaders = headers.ToList();
-                int nameIndex = assHeaders.IndexOf("UniqueName");
-                int stationIndex = assHeaders.IndexOf("Station");
-                int astTopIndex = assHeaders.IndexOf("AsTop");
-                int totTopIndex = assHeaders.IndexOf("totTopRebar");
-                int astMinTopIndex = assHeaders.IndexOf("AsMinTop");
-                int astBotIndex = assHeaders.IndexOf("AsBot");
-                int totBotIndex = assHeaders.IndexOf("totBotRebar");
-                int astMinBotIndex = assHeaders.IndexOf("AsMinBot");
-                int vIndex = assHeaders.IndexOf("VRebar");
+                List<string> columns = headers.ToList();
+                int nameIndex = columns.IndexOf("UniqueName");
+                int stationIndex = columns.IndexOf("Station");
+                int astTopIndex = columns.IndexOf("AsTop");
+                int totTopIndex = columns.IndexOf("totTopRebar");
+                int astMinTopIndex = columns.IndexOf("AsMinTop");
+                int astBotIndex = columns.IndexOf("AsBot");
+                int totBotIndex = columns.IndexOf("totBotRebar");
+                int astMinBotIndex = columns.IndexOf("AsMinBot");
+                int vIndex = columns.IndexOf("VRebar");
                 string frame_id = "";
                 BeamReinforcement beamReinforcement = null;
                 Model.BeamReinforcements.Clear();
                 for (int i = 0; i < numberRecords; i++)
                 {
                     ReportStepProgress(i, reinfRecords);
-                    //Create new cross section
-                    if (beamReinforcement == null || frame_id != assDataHeaders[i * assCol + nameIndex])
+                    //Start the next frame's reinforcement
+                    if (beamReinforcement == null || frame_id != tableData[i * fieldCount + nameIndex])
                     {
-                        frame_id = assDataHeaders[i * assCol + nameIndex];
+                        frame_id = tableData[i * fieldCount + nameIndex];
                         if (beamReinforcement != null)
                         {
                             Model.BeamReinforcements.Add(beamReinforcement);
@@ -3328,18 +3328,18 @@ namespace BrisaRex.ETABS
                         };
                     }
 
-                    double d = double.Parse(assDataHeaders[i * assCol + stationIndex]);
-                    string d1 = assDataHeaders[i * assCol + astTopIndex];
-                    string asTot1 = assDataHeaders[i * assCol + totTopIndex];
-                    string asMin1 = assDataHeaders[i * assCol + astMinTopIndex];
-                    string d2 = assDataHeaders[i * assCol + astBotIndex];
-                    string asTot2 = assDataHeaders[i * assCol + totBotIndex];
-                    string asMin2 = assDataHeaders[i * assCol + astMinBotIndex];
-                    string v = assDataHeaders[i * assCol + vIndex];
+                    double station = double.Parse(tableData[i * fieldCount + stationIndex]);
+                    string d1 = tableData[i * fieldCount + astTopIndex];
+                    string asTot1 = tableData[i * fieldCount + totTopIndex];
+                    string asMin1 = tableData[i * fieldCount + astMinTopIndex];
+                    string d2 = tableData[i * fieldCount + astBotIndex];
+                    string asTot2 = tableData[i * fieldCount + totBotIndex];
+                    string asMin2 = tableData[i * fieldCount + astMinBotIndex];
+                    string v = tableData[i * fieldCount + vIndex];
                     // Add the data to the collection
-                    if (!(beamReinforcement.Reinforcements.ContainsKey(d)))
+                    if (!(beamReinforcement.Reinforcements.ContainsKey(station)))
                     {
-                        beamReinforcement.Reinforcements.Add(d, new BeamElementReinforcement()
+                        beamReinforcement.Reinforcements.Add(station, new BeamElementReinforcement()
                         {
                             Ast = string.IsNullOrEmpty(d1) ? 0 : float.Parse(d1),
                             AstTotal = string.IsNullOrEmpty(asTot1) ? 0 : float.Parse(asTot1),
@@ -3352,7 +3352,7 @@ namespace BrisaRex.ETABS
                     }
                     else
                     {
-                        var tmpRein = beamReinforcement.Reinforcements[d];
+                        var tmpRein = beamReinforcement.Reinforcements[station];
                         if (!string.IsNullOrEmpty(d1))
                         {
                             float tmpAst1 = float.Parse(d1);
@@ -3420,34 +3420,34 @@ namespace BrisaRex.ETABS
             //Column Design
             if (Options.ExportDesignColumns)
             {
-                string[] assDataHeaders = null;
-                SAPModel.DatabaseTables.GetTableForDisplayArray("Concrete Column Design Summary - " + designCode, ref fieldKeyList, "", ref tableVersion, ref headers, ref numberRecords, ref assDataHeaders);
+                string[] tableData = null;
+                SAPModel.DatabaseTables.GetTableForDisplayArray("Concrete Column Design Summary - " + designCode, ref fieldKeyList, "", ref tableVersion, ref headers, ref numberRecords, ref tableData);
                 SAPModel.DatabaseTables.GetTableForDisplayArray("Frame Section Property Definitions - Concrete Column Reinforcing", ref reinfFieldKeyList, "", ref reinfTableVersion, ref reinfHeaders, ref reinfRecords, ref reinfData);
 
-                int assCol = headers.Length;
+                int fieldCount = headers.Length;
                 int mainCol = reinfHeaders.Length;
-                List<string> assHeaders = headers.ToList();
-                int nameIndex = assHeaders.IndexOf("UniqueName");
-                int stationIndex = assHeaders.IndexOf("Station");
-                int astMinIndex = assHeaders.IndexOf("AsMin");
-                int astIndex = assHeaders.IndexOf("As");
-                int barAsIndex = assHeaders.IndexOf("BarAs");
-                int cornerBarAsIndex = assHeaders.IndexOf("CornerBarAs");
-                int vmaIndex = assHeaders.IndexOf("VMajRebar");
-                int vmiIndex = assHeaders.IndexOf("VMinRebar");
+                List<string> columns = headers.ToList();
+                int nameIndex = columns.IndexOf("UniqueName");
+                int stationIndex = columns.IndexOf("Station");
+                int astMinIndex = columns.IndexOf("AsMin");
+                int astIndex = columns.IndexOf("As");
+                int barAsIndex = columns.IndexOf("BarAs");
+                int cornerBarAsIndex = columns.IndexOf("CornerBarAs");
+                int vmaIndex = columns.IndexOf("VMajRebar");
+                int vmiIndex = columns.IndexOf("VMinRebar");
                 string frame_id = "";
                 ColumnReinforcement columnReinforcement = null;
                 Model.ColumnReinforcements.Clear();
                 for (int i = 0; i < numberRecords; i++)
                 {
                     ReportStepProgress(i, numberRecords);
-                    if (assDataHeaders[i * assCol + 2] == null) { assDataHeaders[i * assCol + 2] = ""; }
-                    if (assDataHeaders[i * assCol + 3] == null) { assDataHeaders[i * assCol + 3] = ""; }
-                    if (assDataHeaders[i * assCol + 5] == null) { assDataHeaders[i * assCol + 5] = ""; }
-                    //Create new cross section
-                    if (columnReinforcement == null || frame_id != assDataHeaders[i * assCol + nameIndex])
+                    if (tableData[i * fieldCount + 2] == null) { tableData[i * fieldCount + 2] = ""; }
+                    if (tableData[i * fieldCount + 3] == null) { tableData[i * fieldCount + 3] = ""; }
+                    if (tableData[i * fieldCount + 5] == null) { tableData[i * fieldCount + 5] = ""; }
+                    //Start the next frame's reinforcement
+                    if (columnReinforcement == null || frame_id != tableData[i * fieldCount + nameIndex])
                     {
-                        frame_id = assDataHeaders[i * assCol + nameIndex];
+                        frame_id = tableData[i * fieldCount + nameIndex];
                         if (columnReinforcement != null)
                         {
                             Model.ColumnReinforcements.Add(columnReinforcement);
@@ -3458,19 +3458,19 @@ namespace BrisaRex.ETABS
                         };
                     }
 
-                    double d = double.Parse(assDataHeaders[i * assCol + stationIndex]);
-                    string minAs = assDataHeaders[i * assCol + astMinIndex];
-                    string d1 = assDataHeaders[i * assCol + astIndex];
-                    string d2 = assDataHeaders[i * assCol + barAsIndex];
-                    string d3 = assDataHeaders[i * assCol + cornerBarAsIndex];
-                    string vMaj = assDataHeaders[i * assCol + vmaIndex];
-                    string vMin = assDataHeaders[i * assCol + vmiIndex];
+                    double station = double.Parse(tableData[i * fieldCount + stationIndex]);
+                    string minAs = tableData[i * fieldCount + astMinIndex];
+                    string d1 = tableData[i * fieldCount + astIndex];
+                    string d2 = tableData[i * fieldCount + barAsIndex];
+                    string d3 = tableData[i * fieldCount + cornerBarAsIndex];
+                    string vMaj = tableData[i * fieldCount + vmaIndex];
+                    string vMin = tableData[i * fieldCount + vmiIndex];
                     SAPModel.DatabaseTables.GetTableForDisplayArray("Frame Assignments - Section Properties", ref sectFieldKeyList, "", ref sectTableVersion, ref sectHeaders, ref sectRecords, ref sectData);
 
                     // Add the data to the collection
-                    if (!(columnReinforcement.Reinforcements.ContainsKey(d)))
+                    if (!(columnReinforcement.Reinforcements.ContainsKey(station)))
                     {
-                        columnReinforcement.Reinforcements.Add(d, new ColumnElementReinforcement()
+                        columnReinforcement.Reinforcements.Add(station, new ColumnElementReinforcement()
                         {
                             As = string.IsNullOrEmpty(d1) ? 0 : float.Parse(d1),
                             AsMin = string.IsNullOrEmpty(minAs) ? 0 : float.Parse(minAs),
@@ -3482,7 +3482,7 @@ namespace BrisaRex.ETABS
                     }
                     else
                     {
-                        var tmpCol = columnReinforcement.Reinforcements[d];
+                        var tmpCol = columnReinforcement.Reinforcements[station];
                         if (!string.IsNullOrEmpty(minAs))
                         {
                             float tmpMinAs = float.Parse(minAs);
@@ -3541,7 +3541,7 @@ namespace BrisaRex.ETABS
             //Wall Design
             if (Options.ExportDesignWalls)
             {
-                string[] assDataHeaders = null;
+                string[] tableData = null;
                 string codeSuffix = "";
 
                 int count = 0;
@@ -3556,15 +3556,15 @@ namespace BrisaRex.ETABS
                         codeSuffix = tableNames[i].Substring(tableNames[i].IndexOf('-') + 2);
                     }
                 }
-                SAPModel.DatabaseTables.GetTableForDisplayArray("Shear Wall Pier Design Summary - " + codeSuffix, ref fieldKeyList, "", ref tableVersion, ref headers, ref numberRecords, ref assDataHeaders);
+                SAPModel.DatabaseTables.GetTableForDisplayArray("Shear Wall Pier Design Summary - " + codeSuffix, ref fieldKeyList, "", ref tableVersion, ref headers, ref numberRecords, ref tableData);
                 
-                int tempCol;
+                int fieldCount;
                 int storyIndex;
                 int stationIndex;
                 int reiPerIndex;
                 int avIndex;
                 List<string> columns = headers.ToList();
-                tempCol = headers.Length;
+                fieldCount = headers.Length;
                 storyIndex = columns.IndexOf("Story");
                 int pierIndex = columns.IndexOf("Pier");
                 stationIndex = columns.IndexOf("Station");
@@ -3574,11 +3574,11 @@ namespace BrisaRex.ETABS
                 var shearAv = new Dictionary<string, Dictionary<string, Dictionary<double, float>>>();
                 for (int i = 0; i < numberRecords; i++)
                 {
-                    string sectName = assDataHeaders[i * tempCol + pierIndex];
-                    string location = assDataHeaders[i * tempCol + stationIndex];
-                    string storyName = assDataHeaders[i * tempCol + storyIndex];
-                    string wallReinforPer = assDataHeaders[i * tempCol + reiPerIndex];
-                    string wallReinforPerAs = assDataHeaders[i * tempCol + avIndex];
+                    string sectName = tableData[i * fieldCount + pierIndex];
+                    string location = tableData[i * fieldCount + stationIndex];
+                    string storyName = tableData[i * fieldCount + storyIndex];
+                    string wallReinforPer = tableData[i * fieldCount + reiPerIndex];
+                    string wallReinforPerAs = tableData[i * fieldCount + avIndex];
                     Dictionary<string, Dictionary<double, float>> valuePairs = new();
                     Dictionary<string, Dictionary<double, float>> valuePairs2 = new();
                     double tmp = location.Contains("Top") ? 1 : 0;
@@ -3619,9 +3619,9 @@ namespace BrisaRex.ETABS
                     }
                 }
 
-                SAPModel.DatabaseTables.GetTableForDisplayArray("Area Assignments - Pier Labels", ref fieldKeyList, "", ref tableVersion, ref headers, ref numberRecords, ref assDataHeaders);
+                SAPModel.DatabaseTables.GetTableForDisplayArray("Area Assignments - Pier Labels", ref fieldKeyList, "", ref tableVersion, ref headers, ref numberRecords, ref tableData);
                 List<string> pierHeaders = headers.ToList();
-                tempCol = headers.Length;
+                fieldCount = headers.Length;
                 storyIndex = pierHeaders.IndexOf("Story");
                 int labelIndex = pierHeaders.IndexOf("PierName");
                 int pierLabelIndex = pierHeaders.IndexOf("Label");
@@ -3631,10 +3631,10 @@ namespace BrisaRex.ETABS
                 for (int i = 0; i < numberRecords; i++)
                 {
                     ReportStepProgress(i, numberRecords);
-                    if (!reinforcementPercent.ContainsKey(assDataHeaders[i * tempCol + labelIndex]) || !reinforcementPercent[assDataHeaders[i * tempCol + labelIndex]].ContainsKey(assDataHeaders[i * tempCol + storyIndex])) { continue; }
-                    if (wallReinforcement == null || frame_id != assDataHeaders[i * tempCol + labelIndex])
+                    if (!reinforcementPercent.ContainsKey(tableData[i * fieldCount + labelIndex]) || !reinforcementPercent[tableData[i * fieldCount + labelIndex]].ContainsKey(tableData[i * fieldCount + storyIndex])) { continue; }
+                    if (wallReinforcement == null || frame_id != tableData[i * fieldCount + labelIndex])
                     {
-                        frame_id = assDataHeaders[i * tempCol + labelIndex];
+                        frame_id = tableData[i * fieldCount + labelIndex];
                         if (wallReinforcement != null)
                         {
                             Model.WallReinforcements.Add(wallReinforcement);
@@ -3646,10 +3646,10 @@ namespace BrisaRex.ETABS
                     }
                     string tmpAs;
                     string tmpAv;
-                    foreach (var tmpLocation in reinforcementPercent[assDataHeaders[i * tempCol + labelIndex]][assDataHeaders[i * tempCol + storyIndex]])
+                    foreach (var tmpLocation in reinforcementPercent[tableData[i * fieldCount + labelIndex]][tableData[i * fieldCount + storyIndex]])
                     {
-                        tmpAs = reinforcementPercent[assDataHeaders[i * tempCol + labelIndex]][assDataHeaders[i * tempCol + storyIndex]][tmpLocation.Key].ToString();
-                        tmpAv = shearAv[assDataHeaders[i * tempCol + labelIndex]][assDataHeaders[i * tempCol + storyIndex]][tmpLocation.Key].ToString();
+                        tmpAs = reinforcementPercent[tableData[i * fieldCount + labelIndex]][tableData[i * fieldCount + storyIndex]][tmpLocation.Key].ToString();
+                        tmpAv = shearAv[tableData[i * fieldCount + labelIndex]][tableData[i * fieldCount + storyIndex]][tmpLocation.Key].ToString();
                         if (!(wallReinforcement.Reinforcements.ContainsKey(tmpLocation.Key)))
                         {
                             wallReinforcement.Reinforcements.Add(tmpLocation.Key, new WallElementReinforcement()
