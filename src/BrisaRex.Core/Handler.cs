@@ -319,7 +319,7 @@ namespace BrisaRex.CSI
                 _errorcount++;
                 Errors?.AppendLine($"-------------- {_errorcount}. ERROR --------------");
                 Errors?.AppendLine(ex.Message);
-                Errors?.AppendLine(ex.StackTrace?.ToString());
+                Errors?.AppendLine(ex.StackTrace);
                 Errors?.AppendLine("-------------- END --------------");
                 Errors?.AppendLine();
             }
@@ -332,7 +332,7 @@ namespace BrisaRex.CSI
                 File.WriteAllText(Path.ChangeExtension(info.FullName, "txt"), Errors.ToString());
             }
 
-            var t = new ViewerAppData()
+            var appData = new ViewerAppData()
             {
                 AppName = AppName,
                 AppVersion = "1.0.0",
@@ -340,7 +340,7 @@ namespace BrisaRex.CSI
             };
 
             var file = Path.ChangeExtension(info.FullName, "json");
-            File.WriteAllText(file, JsonConvert.SerializeObject(t));
+            File.WriteAllText(file, JsonConvert.SerializeObject(appData));
 
             var fileExtension = AppName == "ETABS" ? "ejson" : "s2json";
             var exchangefile = Path.ChangeExtension(info.FullName, "") + fileExtension;
@@ -388,8 +388,7 @@ namespace BrisaRex.CSI
             var pointy = ori.Y + line.Point2.Y;
             var pointz = ori.Z + line.Point2.Z;
 
-            var p0 = new Vector3(ori.X, ori.Y, ori.Z);
-            var v1 = Vector3.Normalize(new Vector3(pointx, pointy, pointz) - p0);
+            var v1 = Vector3.Normalize(new Vector3(pointx, pointy, pointz) - ori);
 
             xAxis = $"{Math.Round(v1.X, 3)},{Math.Round(v1.Y, 3)},{Math.Round(v1.Z, 3)}";
 
@@ -401,8 +400,7 @@ namespace BrisaRex.CSI
             pointy = ori.Y + line.Point2.Y;
             pointz = ori.Z + line.Point2.Z;
 
-            p0 = new Vector3(ori.X, ori.Y, ori.Z);
-            v1 = Vector3.Normalize(new Vector3(pointx, pointy, pointz) - p0);
+            v1 = Vector3.Normalize(new Vector3(pointx, pointy, pointz) - ori);
 
             yAxis = $"{Math.Round(v1.X, 3)},{Math.Round(v1.Y, 3)},{Math.Round(v1.Z, 3)}";
 
@@ -413,8 +411,7 @@ namespace BrisaRex.CSI
             pointy = ori.Y + line.Point2.Y;
             pointz = ori.Z + line.Point2.Z;
 
-            p0 = new Vector3(ori.X, ori.Y, ori.Z);
-            v1 = Vector3.Normalize(new Vector3(pointx, pointy, pointz) - p0);
+            v1 = Vector3.Normalize(new Vector3(pointx, pointy, pointz) - ori);
 
             zAxis = $"{Math.Round(v1.X, 3)},{Math.Round(v1.Y, 3)},{Math.Round(v1.Z, 3)}";
 
