@@ -62,8 +62,6 @@ public class Home : ComponentBase
     private HashSet<string> selectedFrameResultCases = new();
     private HashSet<string> selectedFrameResultCombos = new();
 
-    private bool isExporting => isWorking;
-
     private bool ElementsAllChecked =>
         exportBeams && exportColumns && exportSlabs && exportWalls;
 
@@ -128,7 +126,7 @@ public class Home : ComponentBase
         builder.OpenElement(11, "button");
         builder.AddAttribute(12, "class", "btn btn-browse");
         builder.AddAttribute(13, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, PickModelFile));
-        builder.AddAttribute(14, "disabled", isExporting);
+        builder.AddAttribute(14, "disabled", isWorking);
         builder.AddContent(15, "Browse");
         builder.CloseElement();
         builder.CloseElement();
@@ -154,7 +152,7 @@ public class Home : ComponentBase
             builder.OpenElement(23, "select");
             builder.AddAttribute(24, "class", "field-input field-select");
             builder.AddAttribute(25, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, OnInstallationSelected));
-            builder.AddAttribute(26, "disabled", isExporting);
+            builder.AddAttribute(26, "disabled", isWorking);
             foreach (var install in installations)
             {
                 builder.OpenElement(27, "option");
@@ -179,7 +177,7 @@ public class Home : ComponentBase
             builder.OpenElement(38, "button");
             builder.AddAttribute(39, "class", "btn btn-secondary");
             builder.AddAttribute(40, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, PickEtabsExe));
-            builder.AddAttribute(41, "disabled", isExporting);
+            builder.AddAttribute(41, "disabled", isWorking);
             builder.AddContent(42, "Change");
             builder.CloseElement();
             builder.CloseElement();
@@ -192,7 +190,7 @@ public class Home : ComponentBase
             builder.OpenElement(46, "button");
             builder.AddAttribute(47, "class", "btn btn-browse");
             builder.AddAttribute(48, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, PickEtabsExe));
-            builder.AddAttribute(49, "disabled", isExporting);
+            builder.AddAttribute(49, "disabled", isWorking);
             builder.AddContent(50, "Browse");
             builder.CloseElement();
             builder.CloseElement();
@@ -254,9 +252,8 @@ public class Home : ComponentBase
         // Load Cases
         AddOptionGroup(builder, 5, "Load Cases", FrameResultCasesAllChecked, ToggleAllFrameResultCases, b =>
         {
-            foreach (var lc in availableLoadCases)
+            foreach (var name in availableLoadCases)
             {
-                var name = lc;
                 AddSelectableItem(b, 0, name, selectedFrameResultCases.Contains(name),
                     selected => ToggleFrameResultCase(name, selected));
             }
@@ -265,9 +262,8 @@ public class Home : ComponentBase
         // Load Combinations
         AddOptionGroup(builder, 6, "Load Combinations", FrameResultCombosAllChecked, ToggleAllFrameResultCombos, b =>
         {
-            foreach (var lc in availableLoadCombinations)
+            foreach (var name in availableLoadCombinations)
             {
-                var name = lc;
                 AddSelectableItem(b, 0, name, selectedFrameResultCombos.Contains(name),
                     selected => ToggleFrameResultCombo(name, selected));
             }

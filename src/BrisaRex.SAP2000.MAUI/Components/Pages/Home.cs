@@ -10,20 +10,19 @@ namespace BrisaRex.SAP2000.MAUI.Components.Pages;
 [Route("/")]
 public class Home : ComponentBase
 {
-    [Inject] private SAP2000ConfigService EtabsConfig { get; set; } = null!;
+    [Inject] private SAP2000ConfigService SAP2000Config { get; set; } = null!;
 
     // ── Configuration ────────────────────────────────────────────────────────
 
     private string modelPath   = string.Empty;
-    private string etabsPath   = string.Empty;
+    private string sap2000Path   = string.Empty;
     private string modelError  = string.Empty;
-    private string etabsError  = string.Empty;
+    private string sap2000Error  = string.Empty;
     private string exportError    = string.Empty;
     private string exportWarnings = string.Empty;
     private string exportSuccessPath = string.Empty;
     private bool   isSearching    = true;
     private bool   isWorking      = false;
-    private bool   isExporting    => isWorking;
 
     // wizard step: 1 = export options, 2 = load case / combination selection
     private int step = 1;
@@ -122,10 +121,10 @@ public class Home : ComponentBase
 
     protected override void OnInitialized()
     {
-        installations = EtabsConfig.FindInstallations();
+        installations = SAP2000Config.FindInstallations();
         isSearching   = false;
         if (installations.Count >= 1)
-            etabsPath = installations[0].ExecutablePath;
+            sap2000Path = installations[0].ExecutablePath;
     }
 
     private IProgress<BrisaRex.CSI.ExportProgress> MakeProgress() => new Progress<BrisaRex.CSI.ExportProgress>(p =>
@@ -159,9 +158,9 @@ public class Home : ComponentBase
         catch (Exception ex) { modelError = "Could not open file picker: " + ex.Message; }
     }
 
-    private async Task PickEtabsExe()
+    private async Task PickSap2000Exe()
     {
-        etabsError = string.Empty;
+        sap2000Error = string.Empty;
         try
         {
             var result = await FilePicker.Default.PickAsync(new PickOptions
@@ -173,21 +172,21 @@ public class Home : ComponentBase
                     { DevicePlatform.MacCatalyst, new[] { "exe" } },
                 })
             });
-            if (result is not null) etabsPath = result.FullPath;
+            if (result is not null) sap2000Path = result.FullPath;
         }
-        catch (Exception ex) { etabsError = "Could not open file picker: " + ex.Message; }
+        catch (Exception ex) { sap2000Error = "Could not open file picker: " + ex.Message; }
     }
 
     private void OnInstallationSelected(ChangeEventArgs e)
     {
-        etabsPath = e.Value?.ToString() ?? string.Empty;
+        sap2000Path = e.Value?.ToString() ?? string.Empty;
     }
 
     private bool ValidateInputs()
     {
         exportError = string.Empty;
         modelError  = string.Empty;
-        etabsError  = string.Empty;
+        sap2000Error  = string.Empty;
 
         if (string.IsNullOrWhiteSpace(modelPath))
         {
@@ -199,14 +198,14 @@ public class Home : ComponentBase
             modelError = "Model file not found. Please verify the path.";
             return false;
         }
-        if (string.IsNullOrWhiteSpace(etabsPath))
+        if (string.IsNullOrWhiteSpace(sap2000Path))
         {
-            etabsError = "Please select the SAP2000 executable.";
+            sap2000Error = "Please select the SAP2000 executable.";
             return false;
         }
-        if (!File.Exists(etabsPath))
+        if (!File.Exists(sap2000Path))
         {
-            etabsError = "SAP2000 executable not found. Please verify the path.";
+            sap2000Error = "SAP2000 executable not found. Please verify the path.";
             return false;
         }
         return true;
@@ -227,7 +226,7 @@ public class Home : ComponentBase
         try
         {
             var progress = MakeProgress();
-            var handler  = new SAP2000Handler(etabsPath);
+            var handler  = new SAP2000Handler(sap2000Path);
             handler.Progress = progress;
 
             handler.Options = new BrisaRex.CSI.ExportOptions
@@ -407,7 +406,7 @@ public class Home : ComponentBase
         builder.OpenElement(14, "button");
         builder.AddAttribute(15, "class", "btn btn-browse");
         builder.AddAttribute(16, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, PickModelFile));
-        builder.AddAttribute(17, "disabled", isExporting);
+        builder.AddAttribute(17, "disabled", isWorking);
         builder.AddAttribute(18, Scope);
         builder.AddContent(19, "Browse");
         builder.CloseElement();
@@ -442,7 +441,7 @@ public class Home : ComponentBase
             builder.OpenElement(8, "select");
             builder.AddAttribute(9, "class", "field-input field-select");
             builder.AddAttribute(10, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, OnInstallationSelected));
-            builder.AddAttribute(11, "disabled", isExporting);
+            builder.AddAttribute(11, "disabled", isWorking);
             builder.AddAttribute(12, Scope);
             foreach (var installation in installations)
             {
@@ -459,7 +458,7 @@ public class Home : ComponentBase
             builder.OpenElement(17, "span");
             builder.AddAttribute(18, "class", "field-hint");
             builder.AddAttribute(19, Scope);
-            builder.AddContent(20, etabsPath);
+            builder.AddContent(20, sap2000Path);
             builder.CloseElement();
         }
         else if (installations.Count == 1)
@@ -472,14 +471,14 @@ public class Home : ComponentBase
             builder.AddAttribute(25, "class", "field-input");
             builder.AddAttribute(26, "type", "text");
             builder.AddAttribute(27, "readonly");
-            builder.AddAttribute(28, "value", etabsPath);
+            builder.AddAttribute(28, "value", sap2000Path);
             builder.AddAttribute(29, Scope);
             builder.CloseElement();
 
             builder.OpenElement(30, "button");
             builder.AddAttribute(31, "class", "btn btn-secondary");
-            builder.AddAttribute(32, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, PickEtabsExe));
-            builder.AddAttribute(33, "disabled", isExporting);
+            builder.AddAttribute(32, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, PickSap2000Exe));
+            builder.AddAttribute(33, "disabled", isWorking);
             builder.AddAttribute(34, Scope);
             builder.AddContent(35, "Change");
             builder.CloseElement();
@@ -496,25 +495,25 @@ public class Home : ComponentBase
 
             builder.OpenElement(40, "button");
             builder.AddAttribute(41, "class", "btn btn-browse");
-            builder.AddAttribute(42, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, PickEtabsExe));
-            builder.AddAttribute(43, "disabled", isExporting);
+            builder.AddAttribute(42, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, PickSap2000Exe));
+            builder.AddAttribute(43, "disabled", isWorking);
             builder.AddAttribute(44, Scope);
             builder.AddContent(45, "Browse");
             builder.CloseElement();
 
             builder.CloseElement();
 
-            if (!string.IsNullOrEmpty(etabsPath))
+            if (!string.IsNullOrEmpty(sap2000Path))
             {
                 builder.OpenElement(46, "span");
                 builder.AddAttribute(47, "class", "field-hint");
                 builder.AddAttribute(48, Scope);
-                builder.AddContent(49, etabsPath);
+                builder.AddContent(49, sap2000Path);
                 builder.CloseElement();
             }
         }
 
-        RenderFieldError(builder, 50, etabsError);
+        RenderFieldError(builder, 50, sap2000Error);
 
         builder.CloseElement();
         builder.CloseRegion();
@@ -572,9 +571,8 @@ public class Home : ComponentBase
 
         RenderOptionGroup(builder, 7, "Load Cases", FrameResultCasesAllChecked, ToggleAllFrameResultCases, b =>
         {
-            foreach (var lc in availableLoadCases)
+            foreach (var name in availableLoadCases)
             {
-                var name = lc;
                 RenderSelectionItem(b, 0, name, selectedFrameResultCases.Contains(name),
                     e => ToggleFrameResultCase(name, (bool)(e.Value ?? false)));
             }
@@ -582,9 +580,8 @@ public class Home : ComponentBase
 
         RenderOptionGroup(builder, 8, "Load Combinations", FrameResultCombosAllChecked, ToggleAllFrameResultCombos, b =>
         {
-            foreach (var cb in availableLoadCombinations)
+            foreach (var name in availableLoadCombinations)
             {
-                var name = cb;
                 RenderSelectionItem(b, 0, name, selectedFrameResultCombos.Contains(name),
                     e => ToggleFrameResultCombo(name, (bool)(e.Value ?? false)));
             }
