@@ -496,9 +496,9 @@ namespace BrisaRex.ETABS
                 string[] conHeaders = null;
                 int ConNumRecords = 0;
                 string[] ConDataHeader = null;
-                string ConType = "";
+                string sectionShape = "";
                 string ConParam = "";
-                string stlType = "";
+                string sectionType = "";
                 float eModx = 0, eMody = 0;
                 float depth = 0, width = 0, flangeThickness = 0, webThickness = 0, t2b = 0, tfb = 0, filletRadius = 0, lipAngle = 0;
                 double area = 0, as2 = 0, as3 = 0, torsion = 0, i22 = 0, i33 = 0, s22 = 0, s33 = 0, z22 = 0, z33 = 0, r22 = 0, r33 = 0;
@@ -558,8 +558,8 @@ namespace BrisaRex.ETABS
                     {
                         case "Concrete Circle":
                         case "Concrete Encasement Circle":
-                            ConType = "Circular";
-                            stlType = "Concrete";
+                            sectionShape = "Circular";
+                            sectionType = "Concrete";
                             SAPModel.DatabaseTables.GetTableForDisplayArray("Frame Section Property Definitions - Concrete Circle", ref conFieldKeyList, "", ref conTableVersion, ref conHeaders, ref ConNumRecords, ref ConDataHeader);
                             conCol = conHeaders.Length;
                             for (int j = 0; j < conCol; j++)
@@ -585,8 +585,8 @@ namespace BrisaRex.ETABS
                             break;
                         case "Concrete Rectangular":
                         case "Concrete Encasement Rectangle":
-                            ConType = "Rectangular";
-                            stlType = "Concrete";
+                            sectionShape = "Rectangular";
+                            sectionType = "Concrete";
                             SAPModel.DatabaseTables.GetTableForDisplayArray("Frame Section Property Definitions - Concrete Rectangular", ref conFieldKeyList, "", ref conTableVersion, ref conHeaders, ref ConNumRecords, ref ConDataHeader);
                             conCol = conHeaders.Length;
                             for (int j = 0; j < conCol; j++)
@@ -617,8 +617,8 @@ namespace BrisaRex.ETABS
                         case "Concrete Tee":
                         case "Concrete Box":
                         case "Concrete Cross":
-                            ConType = (shp == "Concrete L") ? "L Shape" : (shp == "Concrete Tee") ? "T Shape" : shp;
-                            stlType = "Concrete";
+                            sectionShape = (shp == "Concrete L") ? "L Shape" : (shp == "Concrete Tee") ? "T Shape" : shp;
+                            sectionType = "Concrete";
                             SAPModel.DatabaseTables.GetTableForDisplayArray("Frame Section Property Definitions - " + shp, ref conFieldKeyList, "", ref conTableVersion, ref conHeaders, ref ConNumRecords, ref ConDataHeader);
                             conCol = conHeaders.Length;
                             for (int j = 0; j < conCol; j++)
@@ -655,8 +655,8 @@ namespace BrisaRex.ETABS
                             }
                             break;
                         case "Steel I/Wide Flange":
-                            ConType = shp;
-                            stlType = "Steel";
+                            sectionShape = shp;
+                            sectionType = "Steel";
                             SAPModel.DatabaseTables.GetTableForDisplayArray("Frame Section Property Definitions - Steel I/Wide Flange", ref conFieldKeyList, "", ref conTableVersion, ref conHeaders, ref ConNumRecords, ref ConDataHeader);
                             conCol = conHeaders.Length;
                             for (int j = 0; j < conCol; j++)
@@ -704,8 +704,8 @@ namespace BrisaRex.ETABS
                             }
                             break;
                         case "Steel Tee":
-                            ConType = shp;
-                            stlType = "Steel";
+                            sectionShape = shp;
+                            sectionType = "Steel";
                             SAPModel.DatabaseTables.GetTableForDisplayArray("Frame Section Property Definitions - Steel Tee", ref conFieldKeyList, "", ref conTableVersion, ref conHeaders, ref ConNumRecords, ref ConDataHeader);
                             conCol = conHeaders.Length;
                             for (int j = 0; j < conCol; j++)
@@ -743,8 +743,8 @@ namespace BrisaRex.ETABS
                             break;
                         case "Steel Pipe":
                         case "Concrete Pipe":
-                            ConType = shp;
-                            stlType = (shp == "Concrete Pipe") ? "Concrete" : "Steel";
+                            sectionShape = shp;
+                            sectionType = (shp == "Concrete Pipe") ? "Concrete" : "Steel";
                             SAPModel.DatabaseTables.GetTableForDisplayArray("Frame Section Property Definitions - " + shp, ref conFieldKeyList, "", ref conTableVersion, ref conHeaders, ref ConNumRecords, ref ConDataHeader);
                             conCol = conHeaders.Length;
                             for (int j = 0; j < conCol; j++)
@@ -773,8 +773,8 @@ namespace BrisaRex.ETABS
                             }
                             break;
                         case "Steel Tube":
-                            ConType = shp;
-                            stlType = "Steel";
+                            sectionShape = shp;
+                            sectionType = "Steel";
                             SAPModel.DatabaseTables.GetTableForDisplayArray("Frame Section Property Definitions - Steel Tube", ref conFieldKeyList, "", ref conTableVersion, ref conHeaders, ref ConNumRecords, ref ConDataHeader);
                             conCol = conHeaders.Length;
                             for (int j = 0; j < conCol; j++)
@@ -807,8 +807,8 @@ namespace BrisaRex.ETABS
                             }
                             break;
                         case "Steel Channel":
-                            ConType = shp;
-                            stlType = "Steel";
+                            sectionShape = shp;
+                            sectionType = "Steel";
                             SAPModel.DatabaseTables.GetTableForDisplayArray("Frame Section Property Definitions - Steel Channel", ref conFieldKeyList, "", ref conTableVersion, ref conHeaders, ref ConNumRecords, ref ConDataHeader);
                             conCol = conHeaders.Length;
                             for (int j = 0; j < conCol; j++)
@@ -849,8 +849,8 @@ namespace BrisaRex.ETABS
                             }
                             break;
                         case "Cold Formed C":
-                            ConType = shp;
-                            stlType = "Cold-Formed";
+                            sectionShape = shp;
+                            sectionType = "Cold-Formed";
                             SAPModel.DatabaseTables.GetTableForDisplayArray("Frame Section Property Definitions - Cold Formed C", ref conFieldKeyList, "", ref conTableVersion, ref conHeaders, ref ConNumRecords, ref ConDataHeader);
                             conCol = conHeaders.Length;
                             for (int j = 0; j < conCol; j++)
@@ -892,8 +892,8 @@ namespace BrisaRex.ETABS
                             }
                             break;
                         case "Cold Formed Z":
-                            ConType = shp;
-                            stlType = "Cold-Formed";
+                            sectionShape = shp;
+                            sectionType = "Cold-Formed";
                             SAPModel.DatabaseTables.GetTableForDisplayArray("Frame Section Property Definitions - Cold Formed Z", ref conFieldKeyList, "", ref conTableVersion, ref conHeaders, ref ConNumRecords, ref ConDataHeader);
                             conCol = conHeaders.Length;
                             for (int j = 0; j < conCol; j++)
@@ -936,8 +936,8 @@ namespace BrisaRex.ETABS
                             }
                             break;
                         case "Steel Angle":
-                            ConType = shp;
-                            stlType = "Steel";
+                            sectionShape = shp;
+                            sectionType = "Steel";
                             SAPModel.DatabaseTables.GetTableForDisplayArray("Frame Section Property Definitions - Steel Angle", ref conFieldKeyList, "", ref conTableVersion, ref conHeaders, ref ConNumRecords, ref ConDataHeader);
                             conCol = conHeaders.Length;
                             for (int j = 0; j < conCol; j++)
@@ -977,8 +977,8 @@ namespace BrisaRex.ETABS
                             }
                             break;
                         case "SD Section":
-                            ConType = shp;
-                            stlType = "SD";
+                            sectionShape = shp;
+                            sectionType = "SD";
                             SAPModel.DatabaseTables.GetTableForDisplayArray("Frame Section Property Definitions - Section Designer", ref conFieldKeyList, "", ref conTableVersion, ref conHeaders, ref ConNumRecords, ref ConDataHeader);
                             conCol = conHeaders.Length;
                             for (int j = 0; j < conCol; j++)
@@ -999,8 +999,8 @@ namespace BrisaRex.ETABS
                             }
                             break;
                         case "Precast I":
-                            ConType = shp;
-                            stlType = "Precast";
+                            sectionShape = shp;
+                            sectionType = "Precast";
                             SAPModel.DatabaseTables.GetTableForDisplayArray("Frame Section Property Definitions - Concrete Precast I", ref conFieldKeyList, "", ref conTableVersion, ref conHeaders, ref ConNumRecords, ref ConDataHeader);
                             conCol = conHeaders.Length;
                             int preB1Index = 0;
@@ -1053,8 +1053,8 @@ namespace BrisaRex.ETABS
                     Model.CrossSections.Add(new CrossSection()
                     {
                         Name = SectDataHeader[i * SectCol + SectNameIndex],
-                        Type = stlType,
-                        Shape = ConType,
+                        Type = sectionType,
+                        Shape = sectionShape,
                         Parameters = ConParam,
                         Material = SectDataHeader[i * SectCol + SectMatIndex],
                         Area = (float)area,
@@ -1480,22 +1480,22 @@ namespace BrisaRex.ETABS
             string[] AreaSecDataHeader = null;
             string[] locFieldKeyList = null;
             int locTableVersion = 0;
-            string[] AreaAddLocAxHeaders = null;
-            int AreaAddLocAxRecordCount = 0;
-            string[] AreaAddLocAxDataHeader = null;
+            string[] AreaInsertionPointHeaders = null;
+            int AreaInsertionPointRecordCount = 0;
+            string[] AreaInsertionPointDataHeader = null;
             SAPModel.DatabaseTables.GetTableForDisplayArray("Area Assignments - Summary", ref fieldKeyList, "", ref tableVersion, ref AreaSummaryHeaders, ref AreaSummaryRecordCount, ref AreaSummaryDataHeader);
             //Get Section Summary
             SAPModel.DatabaseTables.GetTableForDisplayArray("Area Section Property Definitions - Summary", ref secFieldKeyList, "", ref secTableVersion, ref AreaSecHeaders, ref AreaSecRecordCount, ref AreaSecDataHeader);
             //Get Insertion Points
-            SAPModel.DatabaseTables.GetTableForDisplayArray("Area Assignments - Insertion Point", ref locFieldKeyList, "", ref locTableVersion, ref AreaAddLocAxHeaders, ref AreaAddLocAxRecordCount, ref AreaAddLocAxDataHeader);
+            SAPModel.DatabaseTables.GetTableForDisplayArray("Area Assignments - Insertion Point", ref locFieldKeyList, "", ref locTableVersion, ref AreaInsertionPointHeaders, ref AreaInsertionPointRecordCount, ref AreaInsertionPointDataHeader);
 
             int AreaSummaryfieldCount = AreaSummaryHeaders.Length;
             int areaSecFieldCount = AreaSecHeaders.Length;
-            int areaAddLocAxFieldCount = AreaAddLocAxHeaders.Length;
+            int areaInsertionPointFieldCount = AreaInsertionPointHeaders.Length;
             // Find column indices for the required names in the header row
             List<string> AreaSummaryHeadersList = AreaSummaryHeaders.ToList();
             List<string> AreaSecHeadersList = AreaSecHeaders.ToList();
-            List<string> AreaAddLocAxHeadersList = AreaAddLocAxHeaders.ToList();
+            List<string> AreaInsertionPointHeadersList = AreaInsertionPointHeaders.ToList();
             int storyIndex = AreaSummaryHeadersList.IndexOf("Story");
             int sectPropCol = AreaSummaryHeadersList.IndexOf("SectProp");
             int nameIndex = AreaSummaryHeadersList.IndexOf("UniqueName");
@@ -1504,7 +1504,7 @@ namespace BrisaRex.ETABS
             int tCol = AreaSecHeadersList.IndexOf("TotalThick");
             int typeCol = AreaSecHeadersList.IndexOf("Type");
             int analCol = AreaSecHeadersList.IndexOf("AnalType");
-            int systemPlanCol = AreaAddLocAxHeadersList.IndexOf("CardinalPt");
+            int systemPlanCol = AreaInsertionPointHeadersList.IndexOf("CardinalPt");
             for (int i = 0; i < AreaSummaryRecordCount; i++)
             {
                 ReportStepProgress(i, AreaSummaryRecordCount);
@@ -1577,7 +1577,7 @@ namespace BrisaRex.ETABS
                     if (j != curveTypes.Length - 1) { nodes += ";"; }
                 }
                 //Get insertion point
-                systemPlane = AreaAddLocAxDataHeader[i * areaAddLocAxFieldCount + systemPlanCol];
+                systemPlane = AreaInsertionPointDataHeader[i * areaInsertionPointFieldCount + systemPlanCol];
                 bool isPier = AreaSummaryDataHeader[i * AreaSummaryfieldCount + 3] != "None";
                 string shellType = isPier ? AreaSummaryDataHeader[i * AreaSummaryfieldCount + 3] : "Opening";
                 //Wall and Slab Section
