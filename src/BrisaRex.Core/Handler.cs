@@ -147,7 +147,7 @@ namespace BrisaRex.CSI
         /// <summary>
         /// The total number of overall export steps
         /// </summary>
-        private const int OverallTotal = 23;
+        private const int OverallTotal = 24;
 
         /// <summary>
         /// Advances the overall progress and reports the new step label
@@ -212,6 +212,7 @@ namespace BrisaRex.CSI
             var file = info.Name.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
             ModelName = "";
             _errorcount = 0;
+            _overallStep = 0;
             for (int i = 0; i < file.Length - 1; i++)
             {
                 if (ModelName != "")
@@ -226,7 +227,7 @@ namespace BrisaRex.CSI
                 ReportOverall("Initializing...");
                 Initialize();
             }
-            catch { return string.Empty; }
+            catch (Exception ex) { Errors.AppendLine(ex.Message); return string.Empty; }
 
             try
             {
@@ -237,14 +238,14 @@ namespace BrisaRex.CSI
                 }
                 SetUnit();
             }
-            catch { return string.Empty; }
+            catch (Exception ex) { Errors.AppendLine(ex.Message); return string.Empty; }
 
             try
             {
                 ReportOverall("Check for Analysed Models...");
                 DesignModel();
             }
-            catch { return string.Empty; }
+            catch (Exception ex) { Errors.AppendLine(ex.Message); return string.Empty; }
 
             RunStep(() => { ReportOverall("Load Groups..."); ExportLoadGroup(); });
             RunStep(() => { ReportOverall("Load Cases..."); ExportLoadCase(); });

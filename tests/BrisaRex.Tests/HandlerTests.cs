@@ -227,13 +227,40 @@ public class HandlerTests
     }
 
     [Fact]
-    public void A_program_that_cannot_start_ends_step_1_with_nothing_loaded()
+    public void A_program_that_cannot_start_or_a_model_it_cannot_analyse_ends_step_1_with_the_reason()
     {
         var model = CopyModel();
         var handler = new ETABSHandler(Path.Combine(Path.GetDirectoryName(model), "Missing.exe"));
 
         Assert.Equal("", handler.ExportStep1(model));
         Assert.Empty(handler.AvailableLoadCases);
+        Assert.Contains("Cannot start the program", handler.ExportErrors);
+
+        // An empty model file opens with no tables, so the case status query fails.
+        File.WriteAllText(model, "");
+        var empty = new ETABSHandler(ProgramBeside(model));
+        Assert.Equal("", empty.ExportStep1(model));
+        Assert.NotEqual("", empty.ExportErrors);
+    }
+
+    private class Recorder(List<ExportProgress> reports) : IProgress<ExportProgress>
+    {
+        public void Report(ExportProgress value) => reports.Add(value);
+    }
+
+    [Fact]
+    public void Progress_counts_the_steps_of_each_export_from_one_up_to_the_total()
+    {
+        var model = CopyModel();
+        var reports = new List<ExportProgress>();
+        var handler = new ETABSHandler(ProgramBeside(model)) { Progress = new Recorder(reports) };
+
+        foreach (var export in new[] { 1, 2 })
+        {
+            reports.Clear();
+            Export(handler, model, new[] { "Dead" }, Array.Empty<string>());
+            Assert.Equal(Enumerable.Range(1, reports[0].OverallTotal), reports.Select(r => r.OverallStep).Distinct());
+        }
     }
 
     [Fact]

@@ -68,7 +68,7 @@ namespace BrisaRex.ETABS
             }
             catch (Exception)
             {
-                return;
+                throw;
             }
         }
 
