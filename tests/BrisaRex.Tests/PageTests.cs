@@ -129,6 +129,12 @@ public class EtabsPageTests : PageTests
 
         Assert.Equal("ETABS executable not found. Please verify the path.", page.Find(".field-error").TextContent);
         Assert.Empty(Directory.GetFiles(Path.GetDirectoryName(model), "*.ejson"));
+
+        File.WriteAllText(model, "not a model");
+        await Browse(page, 1, HandlerTests.ProgramBeside(model), "span.field-hint");
+        await Press(page, "Load Model");
+        Assert.StartsWith("Step 1 failed: Unexpected character", page.Find(".field-error").TextContent);
+        Assert.DoesNotContain("Export Results", page.Markup);
     }
 
     [Fact]
@@ -156,6 +162,23 @@ public class EtabsPageTests : PageTests
         var file = Path.ChangeExtension(model, "ejson");
         Assert.Equal(file, page.Find(".export-success-path").TextContent);
         Assert.Equal(new[] { "Live" }, HandlerTests.ReadExchange(file).Model.BeamResults.SelectMany(r => r.Values).Select(v => v.LoadCase));
+    }
+
+    [Fact]
+    public async Task A_retried_export_or_a_new_Load_Model_shows_no_earlier_outcome()
+    {
+        var model = HandlerTests.CopyModel();
+        var page = await OpenWith(model);
+        await Press(page, "Load Model", until: "Export Results");
+        var blocked = Directory.CreateDirectory(Path.ChangeExtension(model, "json"));
+        await Press(page, "Export Results", until: "Export failed");
+        blocked.Delete();
+
+        await Press(page, "Export Results", until: "Export successful");
+        Assert.Empty(page.FindAll(".field-error"));
+
+        await Press(page, "Load Model", until: "Export Results");
+        Assert.DoesNotContain("Export successful", page.Markup);
     }
 
     [Fact]
@@ -193,18 +216,32 @@ public class SAP2000PageTests : PageTests
         await Browse(page, 0, model, "input");
 
         await Press(page, "Load Model", until: "Export Results");
+        var blocked = Directory.CreateDirectory(Path.ChangeExtension(model, "json"));
+        await Press(page, "Export Results", until: "Export failed");
+        blocked.Delete();
         await Press(page, "Export Results", until: "Export successful");
 
         Assert.Equal(Path.ChangeExtension(model, "s2json"), page.Find(".export-success-path").TextContent);
+        Assert.Empty(page.FindAll(".field-error"));
+        await Press(page, "Load Model", until: "Export Results");
+        Assert.DoesNotContain("Export successful", page.Markup);
     }
 
     [Fact]
-    public async Task An_empty_model_path_is_refused()
+    public async Task An_empty_model_path_or_a_model_that_cannot_open_is_refused()
     {
+        Install("SAP2000 26", "SAP2000.exe");
         var page = Render<SAP2000Home>();
 
         await Press(page, "Load Model");
 
         Assert.Equal("Please select an SAP2000 model file.", page.Find(".field-error").TextContent);
+
+        var model = HandlerTests.CopyModel(".sdb");
+        File.WriteAllText(model, "not a model");
+        await Browse(page, 0, model, "input");
+        await Press(page, "Load Model");
+        Assert.StartsWith("Step 1 failed: Unexpected character", page.Find(".field-error").TextContent);
+        Assert.DoesNotContain("Export Results", page.Markup);
     }
 }

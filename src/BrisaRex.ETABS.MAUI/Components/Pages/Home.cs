@@ -646,6 +646,8 @@ public class Home : ComponentBase
         overallTotal = 1;
         stepValue = 0;
         stepTotal = 0;
+        exportWarnings = string.Empty;
+        exportSuccessPath = string.Empty;
         StateHasChanged();
 
         try
@@ -669,7 +671,11 @@ public class Home : ComponentBase
                 }
             };
 
-            await Task.Run(() => handler.ExportStep1(modelPath));
+            if (string.IsNullOrEmpty(await Task.Run(() => handler.ExportStep1(modelPath))))
+            {
+                exportError = $"Step 1 failed: {handler.ExportErrors}";
+                return;
+            }
 
             _handler = handler;
             availableLoadCases = handler.AvailableLoadCases.ToList();
@@ -736,6 +742,7 @@ public class Home : ComponentBase
         stepTotal = 0;
         StateHasChanged();
 
+        exportError = string.Empty;
         exportWarnings = string.Empty;
         exportSuccessPath = string.Empty;
 
